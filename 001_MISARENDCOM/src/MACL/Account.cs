@@ -1,0 +1,10 @@
+using System;
+
+namespace MISAREN.DCOM.MACL
+{
+  /// <summary>当前操作员</summary>
+  public class Account
+  {
+    public string UserName;
+  }
+}
