@@ -16,7 +16,7 @@ namespace MISAREN.DCOM.Configuration
     public const string IscpLogWildName = "ISCPClientLog_*.xml";
 
     private static ConfigInfoXML instance = new ConfigInfoXML();
-    private static readonly string baseDir = AppDomain.CurrentDomain.BaseDirectory;
+    private static string baseDir { get { return AppDomain.CurrentDomain.BaseDirectory; } }
 
     public static ConfigInfoXML GetInstance()
     {
