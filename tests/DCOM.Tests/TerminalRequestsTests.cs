@@ -11,6 +11,7 @@ using System.Runtime.Remoting.Channels.Tcp;
 using System.Text;
 using System.Threading;
 using MISAREN.DCOM.Business;
+using MISAREN.DCOM.Common;
 using MISAREN.DCOM.Configuration;
 using MISAREN.DCOM.ControlerInterface;
 using MISAREN.DCOM.Entity;
@@ -182,8 +183,9 @@ namespace DCOM.Tests
     [Fact]
     public void UploadLogWithoutLinkIsReportedNotThrown()
     {
+      GlobalBuffer.GetInstance().ChangeCommStatus(COMMSTATUS.COMMSTATUS_BROKENLINK);
       new RemotingServer().UploadLogToISCP("terminal log {x}");
-      Assert.Contains("uploadLogs", todaysLog());
+      Assert.Contains("InvalidOperationException", todaysLog());
     }
 
     private class XmlClient : IDisposable
