@@ -5,7 +5,6 @@ using MISAREN.DCOM.Configuration;
 using MISAREN.DCOM.MACL;
 
 using C1.Win.C1FlexGrid;
-using C1.Win.C1FlexGrid.Util;
 using System.IO;
 
 using System.Collections.Generic;
