@@ -443,6 +443,8 @@ namespace C1.Win.C1FlexGrid
             if (finishing || editRow < 1) return true;
             int row = editRow, col = editCol;
             Control ed = Editor;
+            // a grid being emptied or disposed keeps nothing
+            if (Disposing || row > base.Rows.Count || col >= Columns.Count) commit = false;
             finishing = true;
             try
             {

@@ -21,13 +21,10 @@ namespace MISAREN.UI.IPAddressControl
                 tb.KeyPress += Part_KeyPress;
                 tb.TextChanged += (s, e) => OnTextChanged(EventArgs.Empty);
                 parts[i] = tb;
-                Controls.Add(tb);
-                if (i < 3)
-                {
-                    dots[i] = new Label { Text = ".", AutoSize = false, TextAlign = ContentAlignment.MiddleCenter, BackColor = Color.Transparent };
-                    Controls.Add(dots[i]);
-                }
+                if (i < 3) dots[i] = new Label { Text = ".", AutoSize = false, Padding = Padding.Empty, TextAlign = ContentAlignment.BottomCenter, BackColor = SystemColors.Window };
             }
+            Controls.AddRange(parts);
+            Controls.AddRange(dots);
         }
 
         /// <summary>Tab键在四段之间移动</summary>
@@ -80,6 +77,7 @@ namespace MISAREN.UI.IPAddressControl
         {
             base.OnBackColorChanged(e);
             foreach (TextBox tb in parts) tb.BackColor = BackColor;
+            foreach (Label l in dots) l.BackColor = BackColor;
         }
 
         protected override void OnLayout(LayoutEventArgs e)
@@ -87,7 +85,7 @@ namespace MISAREN.UI.IPAddressControl
             base.OnLayout(e);
             if (AutoHeight && Height != parts[0].PreferredHeight + Height - ClientSize.Height + 2)
                 Height = parts[0].PreferredHeight + Height - ClientSize.Height + 2;
-            int dotW = 6, w = Math.Max((ClientSize.Width - 3 * dotW) / 4, 1), h = parts[0].PreferredHeight;
+            int dotW = 8, w = Math.Max((ClientSize.Width - 3 * dotW) / 4, 1), h = parts[0].PreferredHeight;
             int y = Math.Max((ClientSize.Height - h) / 2, 0);
             for (int i = 0; i < 4; i++)
             {
