@@ -11,7 +11,6 @@ namespace MISAREN.UI.IPAddressControl
     public class IPAddressControl : UserControl
     {
         private readonly TextBox[] parts = new TextBox[4];
-        private readonly Label[] dots = new Label[3];
 
         public IPAddressControl()
         {
@@ -21,10 +20,8 @@ namespace MISAREN.UI.IPAddressControl
                 tb.KeyPress += Part_KeyPress;
                 tb.TextChanged += (s, e) => OnTextChanged(EventArgs.Empty);
                 parts[i] = tb;
-                if (i < 3) dots[i] = new Label { Text = ".", AutoSize = false, Padding = Padding.Empty, TextAlign = ContentAlignment.BottomCenter, BackColor = SystemColors.Window };
             }
             Controls.AddRange(parts);
-            Controls.AddRange(dots);
         }
 
         /// <summary>Tab键在四段之间移动</summary>
@@ -77,7 +74,6 @@ namespace MISAREN.UI.IPAddressControl
         {
             base.OnBackColorChanged(e);
             foreach (TextBox tb in parts) tb.BackColor = BackColor;
-            foreach (Label l in dots) l.BackColor = BackColor;
         }
 
         protected override void OnLayout(LayoutEventArgs e)
@@ -90,7 +86,18 @@ namespace MISAREN.UI.IPAddressControl
             for (int i = 0; i < 4; i++)
             {
                 parts[i].SetBounds(i * (w + dotW), y, w, h);
-                if (i < 3) dots[i].SetBounds(i * (w + dotW) + w, y, dotW, h);
+            }
+            Invalidate();
+        }
+
+        // 各段之间画"."
+        protected override void OnPaint(PaintEventArgs e)
+        {
+            base.OnPaint(e);
+            for (int i = 0; i < 3; i++)
+            {
+                Rectangle r = new Rectangle(parts[i].Right, parts[i].Top, parts[i + 1].Left - parts[i].Right, parts[i].Height);
+                TextRenderer.DrawText(e.Graphics, ".", Font, r, ForeColor, TextFormatFlags.HorizontalCenter | TextFormatFlags.Bottom | TextFormatFlags.NoPadding);
             }
         }
     }
