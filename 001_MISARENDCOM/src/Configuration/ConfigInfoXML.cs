@@ -55,7 +55,7 @@ namespace MISAREN.DCOM.Configuration
     public int XMLSXLSNum { get; set; }
     public int XMLStreamLSNum { get; set; }
     public List<EtyInstGroupInfo> InstGroups { get; set; } = new List<EtyInstGroupInfo> {
-      new EtyInstGroupInfo { GroupName = "00", GroupPath = Path.Combine(baseDir, "BLSMountenc"), DBF = "00.dbf", Description = "系统默认分组" } };
+      new EtyInstGroupInfo { GroupName = "00", GroupPath = Path.Combine(baseDir, "BLSMountenc"), DBF = "00.dbf", Description = "系统分组" } };
     public List<EtyXMLSTRMUIUser> XMLStreamUsers { get; set; } = new List<EtyXMLSTRMUIUser>();
     public TypeInfo FileTypes { get; set; } = new TypeInfo();
 
