@@ -49,7 +49,9 @@ namespace DCOM.Tests
       dir = Path.Combine(Path.GetTempPath(), "term-" + Guid.NewGuid().ToString("N"));
       Directory.CreateDirectory(dir);
       ConfigInfoXML.ConfigFilePath = Path.Combine(dir, "DCOMConfig.xml");
-      config.LogFileDir = Path.Combine(dir, "Log");
+      // a folder that stays: ctlDCOM, made once per process, keeps its thread log files in it
+      config.LogFileDir = Path.Combine(Path.GetTempPath(), "dcom-term-log");
+      Directory.CreateDirectory(config.LogFileDir);
       config.BizFileBaseDir = Path.Combine(dir, "Data");
       config.AnnounceFileBaseDir = Path.Combine(dir, "Announce");
       config.ZJSXLSNum = config.XMLSXLSNum = config.XMLStreamLSNum = 0;
@@ -81,6 +83,15 @@ namespace DCOM.Tests
     private string todaysLog()
     {
       return File.Exists(config.LogFilePath) ? File.ReadAllText(config.LogFilePath) : "";
+    }
+
+    private int count(string _part)
+    {
+      string log = todaysLog();
+      int n = 0;
+      for (int i = log.IndexOf(_part); i >= 0; i = log.IndexOf(_part, i + 1))
+        n++;
+      return n;
     }
 
     [Fact]
@@ -184,8 +195,9 @@ namespace DCOM.Tests
     public void UploadLogWithoutLinkIsReportedNotThrown()
     {
       GlobalBuffer.GetInstance().ChangeCommStatus(COMMSTATUS.COMMSTATUS_BROKENLINK);
+      int warned = count("InvalidOperationException");
       new RemotingServer().UploadLogToISCP("terminal log {x}");
-      Assert.Contains("InvalidOperationException", todaysLog());
+      Assert.True(count("InvalidOperationException") > warned);
     }
 
     private class XmlClient : IDisposable
@@ -235,8 +247,9 @@ namespace DCOM.Tests
       using (XmlClient c = new XmlClient(port))
       {
         Assert.Equal("OK", c.Send("LOGIN xml1 p w"));
-        c.Writer.WriteLine("<msg>hello</msg>");
-        Assert.True(waitFor(() => todaysLog().Contains("<msg>hello</msg>")));
+        string data = "<msg>" + Guid.NewGuid() + "</msg>";
+        c.Writer.WriteLine(data);
+        Assert.True(waitFor(() => todaysLog().Contains(data)));
       }
     }
 
@@ -244,13 +257,15 @@ namespace DCOM.Tests
     public void XmlStreamDataIsNotLoggedWhenLoggingIsOff()
     {
       int port = startXmlStream();
+      string quiet = "<msg>" + Guid.NewGuid() + "</msg>";
+      int gone = count("xml1已断开");
       using (XmlClient c = new XmlClient(port))
       {
         Assert.Equal("OK", c.Send("LOGIN xml1 p w"));
-        c.Writer.WriteLine("<msg>quiet</msg>");
+        c.Writer.WriteLine(quiet);
       }
-      Assert.True(waitFor(() => todaysLog().Contains("xml1已断开")));
-      Assert.DoesNotContain("<msg>quiet</msg>", todaysLog());
+      Assert.True(waitFor(() => count("xml1已断开") > gone));
+      Assert.DoesNotContain(quiet, todaysLog());
     }
 
     [Fact]
