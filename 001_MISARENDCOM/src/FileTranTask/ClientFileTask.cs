@@ -6,6 +6,11 @@ namespace MISAREN.DCOM.FileTranTask
   public class ClientFileTask
   {
     public CFTInfo CFTInfo = new CFTInfo();
+    /// <summary>文件所属日期 (its date folder on the server and here)</summary>
+    public DateTime FileDate;
+    /// <summary>已下载的字节数</summary>
+    public long TransSize;
+    public bool IsFinished;
   }
 
   /// <summary>文件传输任务的信息</summary>

@@ -4,6 +4,7 @@ using MISAREN.Log;
 
 namespace MISAREN.DCOM.FileTranTask
 {
+  /// <summary>发送指令线程: the instruction pipeline is not in these files, so the thread is never created and stopping it has nothing to wait for.</summary>
   public static class SendInstDataThread
   {
     public static event RealPublicMessageDgt RealPublicMessageEvent;
@@ -17,7 +18,15 @@ namespace MISAREN.DCOM.FileTranTask
 
     public static int StopThread()
     {
-      throw new NotImplementedException();
+      if (null != workThread)
+      {
+        while (workThread.IsAlive)
+          Thread.Sleep(100);
+        workThread = null;
+        if (null != RealPublicMessageEvent)
+          RealPublicMessageEvent(LogLevel.INFO, "发送指令线程已停止");
+      }
+      return 0;
     }
   }
 }
