@@ -160,24 +160,30 @@ namespace MISAREN.DCOM.FileTranTask
           task.IsFinished = true;
         }
       }
-      if (task.IsFinished)
+      try
       {
-        Logger.PublishMsg(LogLevel.INFO, true, "文件{0}下载完成", task.CFTInfo.FileName);
-        if (null != UIInterface)
-          UIInterface.OnFileOk(_fileId);
-        string name = task.CFTInfo.FileName.ToUpperInvariant();
-        if (ConfigFileName == name)
+        if (task.IsFinished)
         {
-          ConfigFilePath = task.CFTInfo.FilePath;
-          CtlInterface.DownloadConfigFileOK();
-        }
-        else if (AuthListFileName == name)
-        {
-          AuthListFilePath = task.CFTInfo.FilePath;
-          CtlInterface.DownloadAuthListFileOK();
+          Logger.PublishMsg(LogLevel.INFO, true, "文件{0}下载完成", task.CFTInfo.FileName);
+          if (null != UIInterface)
+            UIInterface.OnFileOk(_fileId);
+          string name = task.CFTInfo.FileName.ToUpperInvariant();
+          if (ConfigFileName == name)
+          {
+            ConfigFilePath = task.CFTInfo.FilePath;
+            CtlInterface.DownloadConfigFileOK();
+          }
+          else if (AuthListFileName == name)
+          {
+            AuthListFilePath = task.CFTInfo.FilePath;
+            CtlInterface.DownloadAuthListFileOK();
+          }
         }
       }
-      startNext();
+      finally
+      {
+        startNext();
+      }
     }
 
     public ClientFileTask GetFileTaskByFileId(int _fileId)
