@@ -40,7 +40,7 @@ namespace IscpServer
       ListenerConfig lc = new ListenerConfig();
       lc.NetworkInterface = "127.0.0.1";
       lc.ListenPort = m_port;
-      m_listener = m_ctx.Listen(lc);
+      m_listener = m_ctx.CreateListener(lc);
       m_ready.WaitOne(5000);
       return m_listener.GetStatus() == ListenerStatus.LS_Listening;
     }

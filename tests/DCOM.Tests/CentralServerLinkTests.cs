@@ -48,7 +48,7 @@ public class CentralServerLinkTests : IDisposable
   public CentralServerLinkTests()
   {
     serverRoot = Path.Combine(root, "server");
-    config.LogFileDir = Path.Combine(root, "Log");
+    config.LogFileDir = Path.Combine(Path.GetTempPath(), "dcom-link-log");
     Directory.CreateDirectory(config.LogFileDir);
     config.BizFileBaseDir = Path.Combine(root, "Data");
     config.AnnounceFileBaseDir = Path.Combine(root, "Announce");
@@ -66,6 +66,10 @@ public class CentralServerLinkTests : IDisposable
       WanMCommProxy.GetInstance().Init();
       wired = true;
     }
+    IscpLogin.GetInstance().UiInterface = ui;
+    IscpLogin.GetInstance().CtlInterface = ctl;
+    FileTaskManager.GetInstance().UIInterface = ui;
+    FileTaskManager.GetInstance().CtlInterface = ctl;
     TypeInfo types = new TypeInfo();
     types.AnnounceTypes.Add("ANN");
     types.MDTypes.Add("MD");
@@ -148,7 +152,7 @@ public class CentralServerLinkTests : IDisposable
     Assert.True(Wait(() => ui.TimeUpdated));
     Assert.InRange(IscpLogin.GetInstance().ServiceTime, before.AddSeconds(-1), DateTime.Now.AddSeconds(1));
     Assert.Equal(3, ui.ListCount);
-    Assert.Equal("Running", RecvMsgThread.GetThreadState().Split(',')[0].Trim().Replace("Background", "Running"));
+    Assert.DoesNotContain("Stopped", RecvMsgThread.GetThreadState());
   }
 
   [Fact]

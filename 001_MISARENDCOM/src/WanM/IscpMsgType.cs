@@ -1,13 +1,12 @@
 using System;
 using System.IO;
-using System.Text;
 using misaren.WanM.DotNetWanM;
 
 namespace MISAREN.DCOM.WanM
 {
   /// <summary>
-  /// 网关与中心服务器之间的消息: an Int32 kind, then its fields. Strings and byte blocks are an Int32
-  /// length then the bytes (strings in UTF-8), times are DateTime ticks (Int64), dates yyyyMMdd.
+  /// 网关与中心服务器之间的消息: an Int32 kind, then its fields. Strings and byte blocks are the
+  /// Message's own (Int32 length, then the bytes; strings UTF-8), times DateTime ticks (Int64), dates yyyyMMdd.
   /// This file is compiled into the gateway and into the central server stand-in.
   /// </summary>
   internal static class IscpMsgType
@@ -40,14 +39,12 @@ namespace MISAREN.DCOM.WanM
 
     public static void Put(Message _m, string _s)
     {
-      Put(_m, Encoding.UTF8.GetBytes(_s ?? ""));
+      _m.AppendString(_s ?? "");
     }
 
     public static void Put(Message _m, byte[] _b)
     {
-      _m.AppendInt(_b.Length);
-      if (_b.Length > 0)
-        _m.AppendBytes(_b);
+      _m.AppendBytes(_b);
     }
 
     public static int I32(Message _m)
@@ -66,17 +63,16 @@ namespace MISAREN.DCOM.WanM
 
     public static byte[] Bytes(Message _m)
     {
-      int n = I32(_m);
-      if (n == 0)
-        return new byte[0];
       byte[] b;
-      Check(_m.ReadBytes(n, out b));
+      Check(_m.ReadBytes(out b));
       return b;
     }
 
     public static string Str(Message _m)
     {
-      return Encoding.UTF8.GetString(Bytes(_m));
+      string s;
+      Check(_m.ReadString(out s));
+      return s;
     }
 
     private static void Check(ErrorCode _err)

@@ -62,7 +62,7 @@ namespace MISAREN.DCOM.WanM
       cfg.RecvRate = config.RecvRate;
       connectDone.Reset();
       connectOK = false;
-      Connection conn = commCtx.Connect(cfg, _ip, _port);
+      Connection conn = commCtx.CreateConnection(cfg, _ip, _port);
       connection = conn;
       if (!connectDone.WaitOne((cfg.TimeOut + 5) * 1000) || !connectOK)
       {
