@@ -38,7 +38,6 @@ namespace IscpServer
       m_ctx.Init(cfg);
       m_ctx.Start();
       ListenerConfig lc = new ListenerConfig();
-      lc.NetworkInterface = "127.0.0.1";
       lc.ListenPort = m_port;
       m_listener = m_ctx.CreateListener(lc);
       m_ready.WaitOne(5000);
