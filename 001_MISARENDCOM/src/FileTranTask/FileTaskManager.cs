@@ -8,6 +8,7 @@ using MISAREN.DCOM.ControlerInterface;
 using MISAREN.DCOM.Entity;
 using MISAREN.DCOM.WanM;
 using MISAREN.Log;
+using LogLevel = MISAREN.Log.LogLevel;
 
 namespace MISAREN.DCOM.FileTranTask
 {

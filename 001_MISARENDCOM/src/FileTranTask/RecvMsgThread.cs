@@ -5,6 +5,7 @@ using System.Threading;
 using misaren.WanM.DotNetWanM;
 using MISAREN.DCOM.WanM;
 using MISAREN.Log;
+using LogLevel = MISAREN.Log.LogLevel;
 
 namespace MISAREN.DCOM.FileTranTask
 {

@@ -5,6 +5,7 @@ using misaren.WanM.DotNetWanM;
 using MISAREN.DCOM.Configuration;
 using MISAREN.DCOM.WanM;
 using MISAREN.Log;
+using LogLevel = MISAREN.Log.LogLevel;
 
 namespace MISAREN.DCOM.FileTranTask
 {

@@ -7,6 +7,7 @@ using MISAREN.DCOM.ControlerInterface;
 using MISAREN.DCOM.Entity;
 using MISAREN.DCOM.FileTranTask;
 using MISAREN.Log;
+using LogLevel = MISAREN.Log.LogLevel;
 
 namespace MISAREN.DCOM.WanM
 {

@@ -3,6 +3,7 @@ using System.Threading;
 using misaren.WanM.DotNetWanM;
 using MISAREN.DCOM.Configuration;
 using MISAREN.Log;
+using LogLevel = MISAREN.Log.LogLevel;
 
 namespace MISAREN.DCOM.WanM
 {
