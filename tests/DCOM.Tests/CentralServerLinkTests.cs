@@ -48,6 +48,7 @@ public class CentralServerLinkTests : IDisposable
   public CentralServerLinkTests()
   {
     serverRoot = Path.Combine(root, "server");
+    Directory.CreateDirectory(root);
     config.LogFileDir = Path.Combine(Path.GetTempPath(), "dcom-link-log");
     Directory.CreateDirectory(config.LogFileDir);
     config.BizFileBaseDir = Path.Combine(root, "Data");
