@@ -80,7 +80,7 @@ namespace MISAREN.DCOM.WanM
     {
       Connection conn = connection;
       connection = null;
-      if (null != conn)
+      if (!ReferenceEquals(null, conn))
         conn.Close();
     }
 
@@ -89,14 +89,14 @@ namespace MISAREN.DCOM.WanM
       get
       {
         Connection conn = connection;
-        return null != conn && conn.GetStatus() == ConnectionStatus.CS_Connected;
+        return !ReferenceEquals(null, conn) && conn.GetStatus() == ConnectionStatus.CS_Connected;
       }
     }
 
     public ErrorCode Send(Message _msg)
     {
       Connection conn = connection;
-      if (null == conn)
+      if (ReferenceEquals(null, conn))
         return ErrorCode.CONNECTION_NOT_ACTIVE;
       return conn.SendMsg(_msg, -1);
     }
@@ -104,7 +104,7 @@ namespace MISAREN.DCOM.WanM
     public ErrorCode Recv(Message _msg, int _timeOut)
     {
       Connection conn = connection;
-      if (null == conn)
+      if (ReferenceEquals(null, conn))
         return ErrorCode.CONNECTION_NOT_ACTIVE;
       return conn.RecvMsg(_msg, _timeOut, false);
     }
