@@ -141,7 +141,7 @@ public class CentralServerLinkTests : IDisposable
   void Login()
   {
     ctl.LoginToISCP("dcom", "secret", "");
-    Assert.True(Wait(() => ui.LinkOK && ui.ListCount >= 0), "no link");
+    Assert.True(Wait(() => ui.LinkOK && ui.ListCount >= 0), "no link: " + string.Join(" | ", ui.Messages));
   }
 
   [Fact]
