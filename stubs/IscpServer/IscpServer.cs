@@ -82,6 +82,12 @@ namespace IscpServer
         Message msg = new Message();
         ErrorCode err = conn.RecvMsg(msg, 1000, false);
         if (err == ErrorCode.RECV_TIMEOUT) continue;
+        ConnectionStatus status = conn.GetStatus();
+        if (err != ErrorCode.OK && (status == ConnectionStatus.CS_New || status == ConnectionStatus.CS_Initial))
+        {
+          Thread.Sleep(10); // accepted but not yet attached to its socket
+          continue;
+        }
         if (err != ErrorCode.OK) return;
         try
         {
