@@ -27,6 +27,8 @@ namespace MISAREN.DCOM.WanM
 
     private CommContext commCtx = null;
     private Connection connection = null;
+    /// <summary>The connection last made: only its closing is reported (an earlier one's may come late)</summary>
+    private Connection lastConnection = null;
     private readonly AutoResetEvent connectDone = new AutoResetEvent(false);
     private bool connectOK = false;
 
@@ -65,6 +67,7 @@ namespace MISAREN.DCOM.WanM
       connectOK = false;
       Connection conn = commCtx.CreateConnection(cfg, _ip, _port);
       connection = conn;
+      lastConnection = conn;
       if (!connectDone.WaitOne((cfg.TimeOut + 5) * 1000) || !connectOK)
       {
         conn.Close();
@@ -126,6 +129,8 @@ namespace MISAREN.DCOM.WanM
 
     public void OnConnectionClose(Connection _connection, ErrorCode _errCode, string _errInfo)
     {
+      if (!_connection.Equals(lastConnection))
+        return;
       if (null != Logger)
         Logger.PublishMsg(LogLevel.WARN, true, "与中心服务器的连接已断开:" + _errInfo);
       if (null != ConnectionCloseEvent)
