@@ -94,6 +94,7 @@ public class CentralServerLinkTests : IDisposable
       ctl.LogOffFromISCP(true);
     Wait(() => !WanMCommProxy.GetInstance().IsConnected);
     server.Dispose();
+    FileTaskManager.GetInstance().DeactiveFileTask(); // a file left open by a log-off is closed before its folder goes
     try { Directory.Delete(root, true); } catch (IOException) { }
   }
 
