@@ -139,6 +139,13 @@ public class CentralServerLinkTests : IDisposable
     return Path.Combine(Path.Combine(_baseDir, _date.ToString(config.DateTimeFormatShortDate)), _name);
   }
 
+  // Mono's share check can see a closed file of an earlier test in a reused inode, so reads let writers be.
+  static string Read(string _path)
+  {
+    using (StreamReader r = new StreamReader(new FileStream(_path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+      return r.ReadToEnd();
+  }
+
   void Login()
   {
     ctl.LoginToISCP("dcom", "secret", "");
@@ -218,7 +225,7 @@ public class CentralServerLinkTests : IDisposable
     Assert.True(Wait(() => ctl.GetFileTransPercent(1) == 100 && ctl.GetFileTransPercent(2) == 100));
     Assert.Equal(200000, new FileInfo(data).Length);
     Assert.Equal(fileTime, File.GetLastWriteTime(data));
-    Assert.Equal("notice", File.ReadAllText(ann));
+    Assert.Equal("notice", Read(ann));
   }
 
   [Fact]
@@ -233,7 +240,7 @@ public class CentralServerLinkTests : IDisposable
     Assert.Equal(RSERV_ERR_TYPE.RSERV_ERR_NOTFOUND, ctl.DownloadManualDnldTypeFile(99));
     Assert.Equal(RSERV_ERR_TYPE.RSERV_ERR_OK, ctl.DownloadManualDnldTypeFile(3));
     Assert.True(Wait(() => ctl.GetFileTransPercent(3) == 100));
-    Assert.Equal("manual", File.ReadAllText(md));
+    Assert.Equal("manual", Read(md));
   }
 
   [Fact]
@@ -252,7 +259,7 @@ public class CentralServerLinkTests : IDisposable
     Assert.Equal(RSERV_ERR_TYPE.RSERV_ERR_OK, ctl.DownloadOutdatedFile(old, "old.dat", 7));
     string path = Local(config.BizFileBaseDir, old, "old.dat");
     Assert.True(Wait(() => File.Exists(path) && File.GetLastWriteTime(path) == fileTime));
-    Assert.Equal("old", File.ReadAllText(path));
+    Assert.Equal("old", Read(path));
   }
 
   [Fact]
@@ -262,7 +269,7 @@ public class CentralServerLinkTests : IDisposable
     Login();
     Assert.Equal(RSERV_ERR_TYPE.RSERV_ERR_OK, ctl.DownloadConfigFile());
     Assert.True(Wait(() => ui.Said("USERCONFIG.ZIP终端用户配置文件下载完成")));
-    Assert.Equal("cfg", File.ReadAllText(FileTaskManager.GetInstance().ConfigFilePath));
+    Assert.Equal("cfg", Read(FileTaskManager.GetInstance().ConfigFilePath));
   }
 
   [Fact]
