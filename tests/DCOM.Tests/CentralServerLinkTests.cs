@@ -139,11 +139,12 @@ public class CentralServerLinkTests : IDisposable
     return Path.Combine(Path.Combine(_baseDir, _date.ToString(config.DateTimeFormatShortDate)), _name);
   }
 
-  // Mono's share check can see a closed file of an earlier test in a reused inode, so reads let writers be.
+  // Mono may still count a just-closed handle of the file (its time was set right before), so a read is retried.
   static string Read(string _path)
   {
-    using (StreamReader r = new StreamReader(new FileStream(_path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
-      return r.ReadToEnd();
+    string text = null;
+    Wait(() => { try { text = File.ReadAllText(_path); return true; } catch (IOException) { return false; } });
+    return text;
   }
 
   void Login()
