@@ -154,6 +154,8 @@ namespace C1.Win.C1FlexGrid
             get => grid.RowTemplate.Height;
             set
             {
+                // Mono's text cells draw nothing in a row lower than a line of text and its margins.
+                value = Math.Max(value, TextRenderer.MeasureText("Ag分", grid.Font).Height + 4);
                 grid.RowTemplate.Height = value;
                 foreach (DataGridViewRow r in Data) r.Height = value;
             }
