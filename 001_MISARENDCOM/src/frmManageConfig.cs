@@ -1640,7 +1640,7 @@ namespace MISAREN.DCOM
                 EtyInstGroupInfo tempinstGroupInfo = new EtyInstGroupInfo();
                 tempinstGroupInfo.GroupName = instGroups[i][LVITEM_COL_INSTGROUPNAME_IDX] as string;
                 tempinstGroupInfo.GroupPath = System.IO.Path.GetDirectoryName(
-                    (instGroups[i][LVITEM_COL_INSTGROUPPATH_IDX] as string).Trim(new char[]{'\\','/'})
+                    (instGroups[i][LVITEM_COL_INSTGROUPPATH_IDX] as string).TrimEnd(new char[]{'\\','/'})
                     +"\\xx.xx");
                 tempinstGroupInfo.Description = instGroups[i][LVITEM_COL_INSTGROUPDESC_IDX] as string;
                 tempinstGroupInfo.DBF=instGroups[i][LVITEM_COL_INSTDBF_IDX] as string;
@@ -1654,13 +1654,13 @@ namespace MISAREN.DCOM
             }
 
             //业务数据文件
-            this.bizFileDir = (c1fgBizFile.Rows[1][0] as string).Trim(new char[]{'\\', '/'})
+            this.bizFileDir = (c1fgBizFile.Rows[1][0] as string).TrimEnd(new char[]{'\\', '/'})
                 + "\\xx.xx";
             // Same normalisation as the group path: "E:\biz\" becomes "E:\biz\xx.xx" and then
             // "E:\biz".
             this.bizFileDir = System.IO.Path.GetDirectoryName(this.bizFileDir);//路径转换一下，兼容韩国系统
             //其他业务数据文件
-            this.announceFileDir = (c1fgAnnounce.Rows[1][0] as string).Trim(new char[] { '\\', '/' })
+            this.announceFileDir = (c1fgAnnounce.Rows[1][0] as string).TrimEnd(new char[] { '\\', '/' })
                 + "\\xx.xx";
             this.announceFileDir = System.IO.Path.GetDirectoryName(this.announceFileDir);//路径转换一下，兼容韩国系统
 
@@ -1678,7 +1678,7 @@ namespace MISAREN.DCOM
                 this.storeFileDateCount = (int)this.nudStoreDate.Value;
             }
 
-            this.autoUploadFileDir = this.txtAutoUploadFileDir.Text.Trim(new char[]{'\\', '/' })+"\\xx.xx";
+            this.autoUploadFileDir = this.txtAutoUploadFileDir.Text.TrimEnd(new char[]{'\\', '/' })+"\\xx.xx";
             this.autoUploadFileDir = System.IO.Path.GetDirectoryName(this.autoUploadFileDir);//路径转换一下，兼容韩国系统
 
             this.autoBackup = this.cbAutoBackup.Checked;
