@@ -17,7 +17,7 @@ using Microsoft.Win32;
 
 namespace MISAREN.DCOM
     {
-    public class frmManageConfig : System.Windows.Forms.Form
+    public partial class frmManageConfig : System.Windows.Forms.Form
         {
         /// <summary>
         /// These are the column positions in c1fgInstGroup. The designer column layout from
