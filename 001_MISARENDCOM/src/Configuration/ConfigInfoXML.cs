@@ -24,6 +24,9 @@ namespace MISAREN.DCOM.Configuration
       return instance;
     }
 
+    // While the file is read the lists start empty: XmlSerializer adds the file's items to a list it finds.
+    [ThreadStatic] private static bool loading;
+
     /// <summary>配置文件</summary>
     [XmlIgnore]
     public static string ConfigFilePath = Path.Combine(baseDir, "DCOMConfig.xml");
@@ -47,7 +50,7 @@ namespace MISAREN.DCOM.Configuration
     public int RecvRate { get; set; }
     public int ServerPort { get; set; } = 18090;
     public string CurrentIPAddress { get; set; } = "127.0.0.1";
-    public List<string> ServerIPAddress { get; set; } = new List<string> { "127.0.0.1" };
+    public List<string> ServerIPAddress { get; set; } = loading ? new List<string>() : new List<string> { "127.0.0.1" };
     public bool IsDCOMMainPC { get; set; } = true;
     public bool IsBackupDCOMMainPCSXDBF { get; set; } = true;
     public string DCOMMainPCAddress { get; set; } = "...";
@@ -55,7 +58,7 @@ namespace MISAREN.DCOM.Configuration
     public int ZJSXLSNum { get; set; }
     public int XMLSXLSNum { get; set; }
     public int XMLStreamLSNum { get; set; }
-    public List<EtyInstGroupInfo> InstGroups { get; set; } = new List<EtyInstGroupInfo> {
+    public List<EtyInstGroupInfo> InstGroups { get; set; } = loading ? new List<EtyInstGroupInfo>() : new List<EtyInstGroupInfo> {
       new EtyInstGroupInfo { GroupName = "00", GroupPath = Path.Combine(baseDir, "BLSMountenc"), DBF = "00.dbf", Description = "系统分组" } };
     public List<EtyXMLSTRMUIUser> XMLStreamUsers { get; set; } = new List<EtyXMLSTRMUIUser>();
     public TypeInfo FileTypes { get; set; } = new TypeInfo();
@@ -77,7 +80,9 @@ namespace MISAREN.DCOM.Configuration
         ConfigInfoXML loaded;
         using (FileStream fs = File.OpenRead(ConfigFilePath))
         {
-          loaded = (ConfigInfoXML)new XmlSerializer(typeof(ConfigInfoXML)).Deserialize(fs);
+          loading = true;
+          try { loaded = (ConfigInfoXML)new XmlSerializer(typeof(ConfigInfoXML)).Deserialize(fs); }
+          finally { loading = false; }
         }
         foreach (System.Reflection.PropertyInfo p in typeof(ConfigInfoXML).GetProperties())
         {
