@@ -41,13 +41,13 @@ internal static unsafe partial class NativeModule
     internal static bool CommContext_Run(CommContext* p) { CtxImpl c = Ctx(p); return c != null && c.Inited && c.Run(); }
     internal static void CommContext_Stop(CommContext* p) { Ctx(p)?.Stop(); }
     internal static void CommContext_Join(CommContext* p) { Ctx(p)?.Join(); }
-    internal static void CommContext_destroy(CommContext* p) { CtxImpl c = Ctx(p); if (c != null) { c.Stop(); c.Join(); } }
+    internal static void CommContext_destroy(CommContext* p) { CtxImpl c = Ctx(p); if (c != null) { c.Stop(); c.Join(); c.Detach(); } }
 
     internal static void delete_CommContext(CommContext* p)
     {
         CtxImpl c = Ctx(p);
         if (c == null) return;
-        c.Stop(); c.Join();
+        c.Stop(); c.Join(); c.Detach();
         foreach (uint id in c.Ids) { object o; s_objs.TryRemove(id, out o); }
         GCHandle.FromIntPtr(p->mImpl).Free();
         p->mImpl = IntPtr.Zero;
@@ -133,7 +133,7 @@ internal sealed unsafe class CtxImpl
             foreach (object o in m_objs)
             {
                 ConnImpl c = o as ConnImpl;
-                if (c != null && (c.Status == ConnectionStatus.CS_Connected || c.Status == ConnectionStatus.CS_Connecting)) n++;
+                if (c != null && c.Status >= ConnectionStatus.CS_Initial && c.Status <= ConnectionStatus.CS_Connected) n++;
             }
         return n;
     }
@@ -152,7 +152,7 @@ internal sealed unsafe class CtxImpl
     {
         foreach (Action a in m_events.GetConsumingEnumerable())
         {
-            try { a(); } catch (Exception e) { Log(3, "callback failed: " + e.Message); }
+            try { a(); } catch (Exception e) { LogNow(3, "callback failed: " + e.Message); }
         }
         return true;
     }
@@ -177,11 +177,17 @@ internal sealed unsafe class CtxImpl
         if (t != null && t != Thread.CurrentThread) t.Join();
     }
 
-    internal void Log(int level, string msg)
+    internal void Log(int level, string msg) { Post(() => LogNow(level, msg)); }
+
+    void LogNow(int level, string msg)
     {
-        if (Logh == IntPtr.Zero) return;
-        try { NativeModule.Vt<ILogEvents>(Logh).Log((void*)Logh, level, msg); } catch (Exception) { }
+        IntPtr h = Logh;
+        if (h == IntPtr.Zero) return;
+        try { NativeModule.Vt<ILogEvents>(h).Log((void*)h, level, msg); } catch (Exception) { }
     }
+
+    // After destroy the handlers belong to the wrapper again (it frees them): no more calls.
+    internal void Detach() { Evh = Logh = IntPtr.Zero; }
 
     // Runs f on the run thread with the context handler and fresh native refs of a connection
     // and/or listener, freed afterwards.
@@ -189,10 +195,11 @@ internal sealed unsafe class CtxImpl
     {
         Post(() =>
         {
-            if (Evh == IntPtr.Zero) return;
+            IntPtr evh = Evh;
+            if (evh == IntPtr.Zero) return;
             Connection* c = NativeModule.Ref<Connection>(conn);
             Listener* l = NativeModule.Ref<Listener>(lstn);
-            try { f(NativeModule.Vt<ICommContextEvents>(Evh), Evh, (IntPtr)c, (IntPtr)l); }
+            try { f(NativeModule.Vt<ICommContextEvents>(evh), evh, (IntPtr)c, (IntPtr)l); }
             finally { NativeModule.delete(c); NativeModule.delete(l); }
         });
     }
@@ -284,9 +291,10 @@ internal sealed unsafe class ConnImpl
             if (was == ConnectionStatus.CS_Closed) return;
             Status = ConnectionStatus.CS_Closed;
             Monitor.PulseAll(m_lock);
+            // Under the lock, so this close is told before the writer can close the socket.
+            if (was == ConnectionStatus.CS_Connected) FireClose(ErrorCode.OK, "connection closed");
+            else if (was != ConnectionStatus.CS_DisConnected) ReleaseHandlers(); // no socket yet
         }
-        if (was == ConnectionStatus.CS_Connected) FireClose(ErrorCode.OK, "connection closed");
-        else if (was != ConnectionStatus.CS_DisConnected) ReleaseHandlers(); // no socket yet
     }
 
     void Broken(string info)
@@ -311,9 +319,10 @@ internal sealed unsafe class ConnImpl
 
     void ReleaseHandlers()
     {
-        IntPtr ceh = Ceh, meh = Meh;
         Ctx.Post(() =>
         {
+            IntPtr ceh = Ceh, meh = Meh;
+            Ceh = Meh = IntPtr.Zero;
             if (ceh != IntPtr.Zero) NativeModule.Vt<IConnectionEvents>(ceh).Release((void*)ceh);
             if (meh != IntPtr.Zero) NativeModule.Vt<IMessageEvents>(meh).Release((void*)meh);
         });
@@ -321,10 +330,12 @@ internal sealed unsafe class ConnImpl
 
     void ConnEvent(Action<IConnectionEvents, IntPtr, IntPtr> f)
     {
-        IntPtr h = Ceh;
-        if (h == IntPtr.Zero) return;
         uint id = Id;
-        Ctx.Post(() => { Connection* c = NativeModule.Ref<Connection>(id); try { f(NativeModule.Vt<IConnectionEvents>(h), h, (IntPtr)c); } finally { NativeModule.delete(c); } });
+        Ctx.Post(() =>
+        {
+            IntPtr h = Ceh;
+            if (h == IntPtr.Zero) return;
+            Connection* c = NativeModule.Ref<Connection>(id); try { f(NativeModule.Vt<IConnectionEvents>(h), h, (IntPtr)c); } finally { NativeModule.delete(c); } });
     }
 
     internal uint Aval(int prio)
@@ -448,10 +459,12 @@ internal sealed unsafe class ConnImpl
                     m_recvQBytes += frame.Length - Header;
                     Monitor.PulseAll(m_lock);
                 }
-                IntPtr mh = Meh;
                 uint id = Id;
-                if (mh != IntPtr.Zero)
-                    Ctx.Post(() => { Connection* c = NativeModule.Ref<Connection>(id); try { NativeModule.Vt<IMessageEvents>(mh).OnMessage((void*)mh, c); } finally { NativeModule.delete(c); } });
+                Ctx.Post(() =>
+                {
+                    IntPtr mh = Meh;
+                    if (mh == IntPtr.Zero) return;
+                    Connection* c = NativeModule.Ref<Connection>(id); try { NativeModule.Vt<IMessageEvents>(mh).OnMessage((void*)mh, c); } finally { NativeModule.delete(c); } });
             }
         }
         catch (Exception e) { info = e.Message; }
