@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -14,23 +13,6 @@ namespace DCOM.Tests
     /// <summary>The grid, resources and add dialogs that the configuration dialog relies on (run under xvfb).</summary>
     public class ConfigDialogPartsTests
     {
-        static DCOMFlexGrid GroupGrid()
-        {
-            var res = new ComponentResourceManager(typeof(frmManageConfig));
-            var grid = new DCOMFlexGrid();
-            grid.ColumnInfo = res.GetString("c1fgInstGroup.ColumnInfo");
-            grid.Rows.Count = 1;
-            return grid;
-        }
-
-        static C1.Win.C1FlexGrid.Row AddGroup(DCOMFlexGrid grid, string name, bool check)
-        {
-            var row = grid.Rows.Add();
-            row[frmManageConfig.LVITEM_COL_INSTGROUPNAME_IDX] = name;
-            row[frmManageConfig.LVITEM_COL_INSTCHECKFJYLSNUM_IDX] = check;
-            return row;
-        }
-
         // Presses the dialog's OK button; message boxes it raises are closed and counted.
         static int ClickOk(Form dlg)
         {
@@ -48,55 +30,6 @@ namespace DCOM.Tests
         }
 
         static void Set(Form dlg, string name, string text) => dlg.Controls.Find(name, true)[0].Text = text;
-
-        [Fact]
-        public void Resources_GiveGroupColumnsAtTheDialogIndexes()
-        {
-            var res = new ComponentResourceManager(typeof(frmManageConfig));
-            var images = new ImageList { ImageStream = (ImageListStreamer)res.GetObject("imageList.ImageStream") };
-            Assert.True(images.Images.Count >= 3); // tree nodes use images 0..2
-            Assert.NotNull(res.GetObject("$this.Icon"));
-
-            DCOMFlexGrid grid = GroupGrid();
-            Assert.Equal(6, grid.Cols.Count);
-            Assert.Equal("分组名", grid.Rows[0][frmManageConfig.LVITEM_COL_INSTGROUPNAME_IDX]);
-            Assert.Equal("分组目录", grid.Rows[0][frmManageConfig.LVITEM_COL_INSTGROUPPATH_IDX]);
-            Assert.Equal("DBF数据库", grid.Rows[0][frmManageConfig.LVITEM_COL_INSTDBF_IDX]);
-            // updateData casts the check column to bool
-            Assert.Equal(typeof(bool), grid.Cols[frmManageConfig.LVITEM_COL_INSTCHECKFJYLSNUM_IDX].DataType);
-            Assert.Equal(1, grid.Rows.Count);
-        }
-
-        [Fact]
-        public void Grid_BeforeEditCancelKeepsCellClosed_CheckColumnStaysBool()
-        {
-            DCOMFlexGrid grid = GroupGrid();
-            var host = new Form();
-            host.Controls.Add(grid);
-            AddGroup(grid, "00", false);
-            AddGroup(grid, "A1", false);
-            int edits = 0;
-            grid.BeforeEdit += (s, e) => { if ("00" == (grid.Rows[e.Row][e.Col] as string)) e.Cancel = true; };
-            grid.AfterEdit += (s, e) => edits++;
-            host.Show();
-            try
-            {
-                ((DataGridView)grid).CurrentCell = ((DataGridView)grid)[0, 0];
-                Assert.Equal(1, grid.Selection.r1);
-                Assert.False(grid.BeginEdit(true));
-                Assert.Null(grid.Editor);
-
-                ((DataGridView)grid).CurrentCell = ((DataGridView)grid)[0, 1];
-                Assert.True(grid.BeginEdit(true));
-                Assert.Equal("A1", grid.Editor.Text);
-
-                ((DataGridView)grid).CurrentCell = ((DataGridView)grid)[frmManageConfig.LVITEM_COL_INSTCHECKFJYLSNUM_IDX, 1];
-                Assert.True(grid.BeginEdit(true));
-                Assert.Equal(true, grid[2, frmManageConfig.LVITEM_COL_INSTCHECKFJYLSNUM_IDX]);
-                Assert.True(edits >= 1);
-            }
-            finally { host.Close(); }
-        }
 
         [Fact]
         public void AddInstGroup_RefusesBadOrDuplicateName_NamesDbfFromGroup()

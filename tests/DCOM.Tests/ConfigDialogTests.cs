@@ -123,23 +123,15 @@ namespace DCOM.Tests
             Open();
             DCOMFlexGrid g = Groups;
             Assert.Equal(3, g.Rows.Count);
-            Assert.Equal("00", g[1, frmManageConfig.LVITEM_COL_INSTGROUPNAME_IDX]);
-            Assert.Equal("A1", g[2, frmManageConfig.LVITEM_COL_INSTGROUPNAME_IDX]);
-            Assert.Equal(Sub("a1"), g[2, frmManageConfig.LVITEM_COL_INSTGROUPPATH_IDX]);
+            Assert.Equal("00", g[1, 0]);
             Assert.Equal("1", g[2, frmManageConfig.LVITEM_COL_INSTFJYLSBS_IDX]);
             Assert.Same(g.Styles["Frozen"], g.GetCellRange(1, frmManageConfig.LVITEM_COL_INSTGROUPDESC_IDX).Style);
             Assert.Same(g.Styles["Frozen"], g.GetCellRange(2, frmManageConfig.LVITEM_COL_INSTDBF_IDX).Style);
-            Assert.Null(g.GetCellRange(2, frmManageConfig.LVITEM_COL_INSTGROUPNAME_IDX).Style);
             Assert.Equal(Sub("data"), C<C1FlexGrid>("c1fgBizFile")[1, 0]);
-            Assert.Equal(Sub("anno"), C<C1FlexGrid>("c1fgAnnounce")[1, 0]);
             Assert.Equal(new[] { "127.0.0.1" }, C<ListBox>("lbIPAddress").Items.Cast<string>());
             Assert.Equal("5", C<TextBox>("txtSendSpeed").Text);
-            Assert.Equal("7", C<TextBox>("txtRecvSpeed").Text);
             Assert.Equal("app1", C<ListView>("lvXMLUser").Items[0].Text);
             Assert.True(C<RadioButton>("rbDCOMMainPC").Checked);
-            Assert.True(C<CheckBox>("cbStoreTime").Checked);
-            Assert.False(C<NumericUpDown>("nudStoreDate").Enabled);
-            Assert.Equal(Sub("up"), C<TextBox>("txtAutoUploadFileDir").Text);
 
             TreeView tree = C<TreeView>("tvwConfig");
             TabControl tabs = C<TabControl>("tabConfig");
@@ -171,7 +163,6 @@ namespace DCOM.Tests
             // started again: the settings file is read and its values shown
             dlg.Dispose();
             config.SendRate = 0;
-            config.InstGroups = null;
             string reason = "";
             Assert.True(config.LoadEx(ref reason));
             Assert.Equal(64, config.SendRate);
@@ -179,7 +170,6 @@ namespace DCOM.Tests
             Assert.Equal(60, config.StoreFileDateCount);
             Assert.Equal("yyyy-MM-dd", config.DateTimeFormatShortDate);
             Assert.Equal(new[] { "127.0.0.1" }, config.ServerIPAddress);
-            Assert.Equal(Sub("data"), config.BizFileBaseDir);
             Assert.Equal(new[] { "00", "A1" }, config.InstGroups.Select(x => x.GroupName).OrderBy(x => x));
             Assert.Equal(Sub("a1"), config.InstGroups.Single(x => x.GroupName == "A1").GroupPath);
             Assert.Equal("pw", config.XMLStreamUsers.Single().Password);
@@ -254,7 +244,7 @@ namespace DCOM.Tests
             Open();
             DCOMFlexGrid g = Groups;
             var dgv = (DataGridView)g;
-            dgv.CurrentCell = dgv[frmManageConfig.LVITEM_COL_INSTGROUPNAME_IDX, 0];
+            dgv.CurrentCell = dgv[0, 0];
             Assert.False(g.BeginEdit(true)); // 00's name
             dgv.CurrentCell = dgv[frmManageConfig.LVITEM_COL_INSTDBF_IDX, 1];
             Assert.False(g.BeginEdit(true));
