@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using MISAREN.DCOM.Business;
-using MISAREN.DCOM.Common;
 using MISAREN.DCOM.Configuration;
 using MISAREN.DCOM.ControlerInterface;
 using MISAREN.DCOM.FileTranTask;
@@ -99,13 +98,11 @@ namespace MISAREN.DCOM
 
     private void btnConnect_Click(object sender, EventArgs e)
     {
-      GlobalBuffer.GetInstance().HasRequireLogin = true;
       ctlDCOM.GetInstance().CtlInterface.LoginToISCP(ConfigInfoXML.GetInstance().UserName, txtPassword.Text, "");
     }
 
     private void btnDisconnect_Click(object sender, EventArgs e)
     {
-      GlobalBuffer.GetInstance().HasRequireLogin = false;
       ctlDCOM.GetInstance().CtlInterface.LogOffFromISCP(false);
     }
 
