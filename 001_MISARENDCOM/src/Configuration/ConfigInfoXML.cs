@@ -15,8 +15,8 @@ namespace MISAREN.DCOM.Configuration
   {
     public const string IscpLogWildName = "ISCPClientLog_*.xml";
 
-    private static ConfigInfoXML instance = new ConfigInfoXML();
     private static readonly string baseDir = AppDomain.CurrentDomain.BaseDirectory;
+    private static ConfigInfoXML instance = new ConfigInfoXML();
 
     public static ConfigInfoXML GetInstance()
     {

@@ -22,7 +22,7 @@ namespace MISAREN.DCOM.ISTVoucher
     protected RTGSConfigDS(SerializationInfo info, StreamingContext context) : base(info, context) { }
   }
 
-  /// <summary>一条资金上行指令: a row of the voucher cache's table Voucher</summary>
+  /// <summary>一条资金上行指令: a row of the voucher cache's table Voucher (its State and Time columns, -1/MinValue when absent)</summary>
   [Serializable]
   public class VoucherInfo
   {
@@ -93,8 +93,8 @@ namespace MISAREN.DCOM.ISTVoucher
       foreach (DataRow row in table.Rows)
       {
         VoucherInfo info = new VoucherInfo();
-        info.State = Convert.ToInt32(row["State"]);
-        info.Time = Convert.ToDateTime(row["Time"]);
+        info.State = table.Columns.Contains("State") ? Convert.ToInt32(row["State"]) : -1;
+        info.Time = table.Columns.Contains("Time") ? Convert.ToDateTime(row["Time"]) : DateTime.MinValue;
         info.Items = row.ItemArray;
         if ((_state == -1 || info.State == _state) && (_from == DateTime.MinValue || info.Time >= _from) && (_to == DateTime.MinValue || info.Time <= _to))
           _vouchers.Add(info);
