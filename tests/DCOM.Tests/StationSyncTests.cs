@@ -104,12 +104,10 @@ namespace DCOM.Tests
     }
 
     /// <summary>A main station of a version before 20180315.</summary>
-    public class OldMain : IRemotingService
+    public class OldMain : RemotingServer, IRemotingService
     {
-      public RSERV_ERR_TYPE TestService(out DateTime _now) { _now = DateTime.Now; return RSERV_ERR_TYPE.RSERV_ERR_OK; }
-      public string GetISCPLoginMainExeVer() { return "20170101"; }
-      public SYNC_DCOMMainPC_RETURNTYPE SyncDCOMMainPC_Query(out List<EtySyncDCOMMainPC_QueryInfo> _q) { throw new InvalidOperationException("not asked"); }
-      public SYNC_DCOMMainPC_RETURNTYPE SyncDCOMMainPC_GetData(SYNC_DCOMMainPC_TYPE _t, string _n, out object _d) { throw new InvalidOperationException("not asked"); }
+      RSERV_ERR_TYPE IRemotingService.TestService(out DateTime _now) { _now = DateTime.Now; return RSERV_ERR_TYPE.RSERV_ERR_OK; }
+      string IRemotingService.GetISCPLoginMainExeVer() { return "20170101"; }
     }
 
     readonly string root = Path.Combine(Path.GetTempPath(), "stationsync-" + Guid.NewGuid().ToString("N"));

@@ -15,6 +15,7 @@ namespace MISAREN.DCOM.Configuration
   {
     public const string IscpLogWildName = "ISCPClientLog_*.xml";
 
+    // baseDir first: static fields are set in order, and the instance's defaults use it.
     private static readonly string baseDir = AppDomain.CurrentDomain.BaseDirectory;
     private static ConfigInfoXML instance = new ConfigInfoXML();
 
