@@ -84,6 +84,9 @@ namespace MISAREN.DCOM
     {
       base.OnLoad(e);
       ctlDCOM.GetInstance().LoadConfig();
+      // Logging the start makes the day's log file (and its folder), which the init's first step
+      // (deleting outdated logs) lists.
+      objectFactory.GetInstance().CreateLoggerObject().PublishMsg(LogLevel.INFO, true, "正在初始化D-COM通信网关系统...");
       ctlDCOM.GetInstance().CtlInterface.InitialDCOMSystem();
     }
 

@@ -80,22 +80,19 @@ public class GatewayStartTests : IDisposable
       .GetValue(ctlDCOM.GetInstance())).Replace('\\', Path.DirectorySeparatorChar);
   }
 
-  // The whole start as Program.Main joins it: the window loads the settings file, runs the init,
-  // shows the messages and file tasks, and closing it saves the settings.
+  // The whole start as Program.Main joins it on a fresh station (no Log folder yet): the window loads
+  // the settings file, runs the init, shows the messages and file tasks, and closing it saves the settings.
   [Fact]
   public void MainWindow_StartsRunsInitAndQuitSavesSettings()
   {
     int remotingPort = freePort();
     config.XMLStreamPort = freePort();
     config.StoreFileDateCount = 5;
+    config.LogFileDir = Path.Combine(dir, "Log");
     config.Save();
     config.StoreFileDateCount = 30;
     File.WriteAllText(Path.Combine(dir, "D-COM.Config"), File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "D-COM.Config"))
       .Replace("port=\"18086\"", "port=\"" + remotingPort + "\""));
-    Directory.CreateDirectory(config.LogFileDir);
-    for (int i = 1; i <= 32; i++)
-      File.WriteAllText(Path.Combine(config.LogFileDir, "ISCPClientLog_2001" + i.ToString("0000") + ".xml"), "");
-    File.WriteAllText(config.LogFilePath, "");
     string oldDay = Path.Combine(config.BizFileBaseDir, DateTime.Today.AddDays(-6).ToString("yyyyMMdd"));
     Directory.CreateDirectory(oldDay);
 
@@ -119,8 +116,6 @@ public class GatewayStartTests : IDisposable
       Assert.Equal(5, config.StoreFileDateCount);
       Assert.True(Directory.Exists(config.AutoUploadFileDir) && Directory.Exists(config.AnnounceFileBaseDir));
       Assert.False(Directory.Exists(oldDay));
-      Assert.Equal(30, Directory.GetFiles(config.LogFileDir, ConfigInfoXML.IscpLogWildName).Length);
-      Assert.False(File.Exists(Path.Combine(config.LogFileDir, "ISCPClientLog_20010003.xml")));
       Assert.True(File.Exists(Path.Combine(dir, "A1", "A1.dbf")));
       using (TcpClient c = new TcpClient())
         c.Connect(IPAddress.Loopback, remotingPort);
@@ -151,6 +146,21 @@ public class GatewayStartTests : IDisposable
       Environment.CurrentDirectory = cwd;
       config.SendRate = 0;
     }
+  }
+
+  [Fact]
+  public void OutdatedLogs_BeyondTheNewest30Deleted()
+  {
+    Directory.CreateDirectory(config.LogFileDir);
+    foreach (string f in Directory.GetFiles(config.LogFileDir, ConfigInfoXML.IscpLogWildName))
+      File.Delete(f);
+    for (int i = 1; i <= 32; i++)
+      File.WriteAllText(Path.Combine(config.LogFileDir, "ISCPClientLog_2001" + i.ToString("0000") + ".xml"), "");
+    File.WriteAllText(config.LogFilePath, "");
+    typeof(ctlDCOM).GetMethod("deleteOutdateLog", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(ctlDCOM.GetInstance(), new object[] { 30 });
+    Assert.Equal(30, Directory.GetFiles(config.LogFileDir, ConfigInfoXML.IscpLogWildName).Length);
+    Assert.False(File.Exists(Path.Combine(config.LogFileDir, "ISCPClientLog_20010003.xml")));
+    Assert.True(File.Exists(config.LogFilePath));
   }
 
   [Fact]
