@@ -92,7 +92,7 @@ public class GatewayStartTests : IDisposable
     config.Save();
     config.StoreFileDateCount = 30;
     File.WriteAllText(Path.Combine(dir, "D-COM.Config"), File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "D-COM.Config"))
-      .Replace("port=\"18086\"", "port=\"" + remotingPort + "\""));
+      .Replace("port=\"18086\"", "name=\"start-tests\" port=\"" + remotingPort + "\""));
     string oldDay = Path.Combine(config.BizFileBaseDir, DateTime.Today.AddDays(-6).ToString("yyyyMMdd"));
     Directory.CreateDirectory(oldDay);
 
