@@ -73,11 +73,14 @@ public class GatewayStartTests : IDisposable
     return port;
   }
 
+  // Where ctlDCOM, made by whichever test came first, writes ThreadState.log; its folder is made again
+  // in case that test removed it.
   private static string threadStateLog()
   {
-    Directory.CreateDirectory(logDir);
-    return ((string)typeof(ctlDCOM).GetField("threadStateLogFileName", BindingFlags.NonPublic | BindingFlags.Instance)
+    string path = ((string)typeof(ctlDCOM).GetField("threadStateLogFileName", BindingFlags.NonPublic | BindingFlags.Instance)
       .GetValue(ctlDCOM.GetInstance())).Replace('\\', Path.DirectorySeparatorChar);
+    Directory.CreateDirectory(Path.GetDirectoryName(path));
+    return path;
   }
 
   // The whole start as Program.Main joins it on a fresh station (no Log folder yet): the window loads
@@ -86,6 +89,8 @@ public class GatewayStartTests : IDisposable
   public void MainWindow_StartsRunsInitAndQuitSavesSettings()
   {
     int remotingPort = freePort();
+    string stateLog = threadStateLog();
+    DateTime started = DateTime.Now.AddSeconds(-1);
     config.XMLStreamPort = freePort();
     config.StoreFileDateCount = 5;
     config.LogFileDir = Path.Combine(dir, "Log");
@@ -119,9 +124,9 @@ public class GatewayStartTests : IDisposable
       Assert.True(File.Exists(Path.Combine(dir, "A1", "A1.dbf")));
       using (TcpClient c = new TcpClient())
         c.Connect(IPAddress.Loopback, remotingPort);
-      for (int i = 0; i < 100 && !File.Exists(threadStateLog()); i++)
+      for (int i = 0; i < 100 && File.GetLastWriteTime(stateLog) < started; i++)
         Thread.Sleep(100);
-      Assert.True(File.Exists(threadStateLog()));
+      Assert.True(File.GetLastWriteTime(stateLog) >= started);
 
       form.OnFetchFileTaskOk(DateTime.Today, new ClientFileTask[] { new ClientFileTask { CFTInfo = new CFTInfo { FileId = 7, FileName = "a.txt", FileType = "TXT" } } });
       form.OnFileOk(7);
