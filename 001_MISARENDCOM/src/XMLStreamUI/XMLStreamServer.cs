@@ -75,6 +75,7 @@ namespace MISAREN.DCOM.XMLStreamUI
       }
       catch (SocketException) { } // Quit stopped the listener
       catch (ObjectDisposedException) { }
+      catch (InvalidOperationException) { } // Quit stopped it before the first accept
     }
 
     private void serveClient(TcpClient _client)
