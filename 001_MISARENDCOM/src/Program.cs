@@ -10,6 +10,7 @@ namespace MISAREN.DCOM
     {
       Application.EnableVisualStyles();
       Application.Run(new frmDCOM());
+      SyncDCOMMainPC.SyncDCOMMainPCDataThread.StopSyncData = true; // a backup's sync thread would keep the process alive
     }
   }
 }
