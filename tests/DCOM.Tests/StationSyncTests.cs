@@ -17,6 +17,7 @@ using MISAREN.DCOM;
 using MISAREN.DCOM.Business;
 using MISAREN.DCOM.Configuration;
 using MISAREN.DCOM.Entity;
+using MISAREN.DCOM.FileTranTask;
 using MISAREN.DCOM.ISTBIZ;
 using MISAREN.DCOM.ISTConfig;
 using MISAREN.DCOM.ISTUserManagement;
@@ -295,7 +296,7 @@ namespace DCOM.Tests
     }
 
     [Fact]
-    public void UserConfigZipReplacesTheUserStoreAndEKeyIsKeptInIt()
+    public void UserConfigZipAuthListAndEKeyGoToTheUserStore()
     {
       ConfigInfoXML cfg = ConfigInfoXML.GetInstance();
       string dataDir = cfg.BizFileBaseDir;
@@ -307,11 +308,18 @@ namespace DCOM.Tests
         {
           string src = Path.Combine(root, "zip-" + user);
           writeDataSet(Path.Combine(src, "UserDataSet.xml"), "User", "UserName", user);
-          File.Delete(ISTUserCfg.ConfigZipFile);
-          ZipFile.CreateFromDirectory(src, ISTUserCfg.ConfigZipFile);
+          string zip = Path.Combine(root, user + ".zip");
+          ZipFile.CreateFromDirectory(src, zip);
+          typeof(FileTaskManager).GetProperty("ConfigFilePath").SetValue(FileTaskManager.GetInstance(), zip, null);
           ISTUserCfg.UpdateConfigFile();
         }
         Assert.Equal("u2", ISTUserCfg.GetUserDataSet().Tables["User"].Rows[0]["UserName"]);
+
+        string auth = Path.Combine(root, "AUTHLIST.XML");
+        writeDataSet(auth, "Auth", "UserName", "u2");
+        typeof(FileTaskManager).GetProperty("AuthListFilePath").SetValue(FileTaskManager.GetInstance(), auth, null);
+        ISTUserCfg.UpdateAuthList();
+        Assert.Equal("u2", ISTUserCfg.GetUserDataSet().Tables["Auth"].Rows[0]["UserName"]);
 
         ISTUserCfg.UpdateISTEkeyCfg(true);
         DateTime old = new DateTime(2020, 1, 1);

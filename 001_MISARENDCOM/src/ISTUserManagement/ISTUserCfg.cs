@@ -4,6 +4,7 @@ using System.IO;
 using System.Runtime.Serialization;
 using MISAREN.DCOM.Configuration;
 using MISAREN.DCOM.ControlerInterface;
+using MISAREN.DCOM.FileTranTask;
 
 namespace MISAREN.DCOM.ISTUserManagement
 {
@@ -30,18 +31,6 @@ namespace MISAREN.DCOM.ISTUserManagement
       get { return Path.Combine(UserDir, "UserDataSet.xml"); }
     }
 
-    /// <summary>下载的终端用户配置文件 USERCONFIG.ZIP (in the data folder)</summary>
-    public static string ConfigZipFile
-    {
-      get { return Path.Combine(ConfigInfoXML.GetInstance().BizFileBaseDir, "USERCONFIG.ZIP"); }
-    }
-
-    /// <summary>下载的终端权限文件: a data set in XML (in the data folder)</summary>
-    public static string AuthListFile
-    {
-      get { return Path.Combine(ConfigInfoXML.GetInstance().BizFileBaseDir, "AUTHLIST.XML"); }
-    }
-
     /// <summary>The backup asks for no user object: it reads the users through IRemotingService.</summary>
     public static void StartupRemotingServer() { }
 
@@ -59,11 +48,11 @@ namespace MISAREN.DCOM.ISTUserManagement
       _data.WriteXml(UserDataFile, XmlWriteMode.WriteSchema);
     }
 
-    /// <summary>Each table of the downloaded authority list replaces the user data set's table of that name.</summary>
+    /// <summary>Each table of the downloaded authority list (a data set in XML) replaces the user data set's table of that name.</summary>
     public static void UpdateAuthList()
     {
       DataSet auth = new DataSet();
-      auth.ReadXml(AuthListFile, XmlReadMode.ReadSchema);
+      auth.ReadXml(FileTaskManager.GetInstance().AuthListFilePath, XmlReadMode.ReadSchema);
       UserDataSet ds = GetUserDataSet();
       foreach (DataTable table in auth.Tables)
       {
@@ -74,13 +63,13 @@ namespace MISAREN.DCOM.ISTUserManagement
       Save(ds);
     }
 
-    /// <summary>Unzips USERCONFIG.ZIP over the user store.</summary>
+    /// <summary>Unzips the downloaded USERCONFIG.ZIP over the user store.</summary>
     public static void UpdateConfigFile()
     {
       string tmpDir = UserDir + ".new";
       if (Directory.Exists(tmpDir))
         Directory.Delete(tmpDir, true);
-      new MISAREN.Zip.ZipLib().Unzip(ConfigZipFile, tmpDir);
+      new MISAREN.Zip.ZipLib().Unzip(FileTaskManager.GetInstance().ConfigFilePath, tmpDir);
       Directory.CreateDirectory(UserDir);
       foreach (string file in Directory.GetFiles(tmpDir))
         File.Copy(file, Path.Combine(UserDir, Path.GetFileName(file)), true);
