@@ -82,7 +82,10 @@ namespace DCOM.Tests
 
     private string todaysLog()
     {
-      return File.Exists(config.LogFilePath) ? File.ReadAllText(config.LogFilePath) : "";
+      if (!File.Exists(config.LogFilePath)) return "";
+      // Shared read, so the logger can go on appending while the test reads.
+      using (StreamReader r = new StreamReader(new FileStream(config.LogFilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+        return r.ReadToEnd();
     }
 
     private int count(string _part)
