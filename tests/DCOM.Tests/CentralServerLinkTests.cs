@@ -19,22 +19,6 @@ using Xunit;
 /// <summary>The gateway's link to the central server, run against the IscpServer stand-in on a free loopback port.</summary>
 public class CentralServerLinkTests : IDisposable
 {
-  class FakeWindow : UIInterface, IWorkerEvt
-  {
-    public readonly List<string> Messages = new List<string>();
-    public volatile bool LinkOK, TimeUpdated, ConnectEnabled;
-    public volatile int ListCount = -1;
-    public void NewMessage(LogLevel _level, string _message) { lock (Messages) Messages.Add(_message); }
-    public void ChangeCommunicationStateIcon(bool _linkOK) { LinkOK = _linkOK; }
-    public void ChangeCommunicationButtonStatus(bool _connectEnabled, bool _disconnectEnabled) { ConnectEnabled = _connectEnabled; }
-    public void OnServiceTimeUpdate() { TimeUpdated = true; }
-    public void OnLinkOK() { }
-    public void OnFetchFileTaskOk(DateTime _date, ClientFileTask[] _files) { ListCount = _files.Length; }
-    public void OnFileData(int _fileId) { }
-    public void OnFileOk(int _fileId) { }
-    public bool Said(string _part) { lock (Messages) return Messages.Any(m => m.Contains(_part)); }
-  }
-
   static readonly FakeWindow ui = new FakeWindow();
   static bool wired;
   readonly string root = Path.Combine(Path.GetTempPath(), "dcom-link-" + Guid.NewGuid().ToString("N"));
@@ -42,7 +26,7 @@ public class CentralServerLinkTests : IDisposable
   readonly ConfigInfoXML config = ConfigInfoXML.GetInstance();
   readonly CTLInterface ctl;
   IscpServer.Server server;
-  readonly int port = FreePort();
+  readonly int port = TestPorts.Free();
   static readonly DateTime fileTime = new DateTime(2024, 3, 5, 6, 7, 8);
 
   public CentralServerLinkTests()
@@ -114,15 +98,6 @@ public class CentralServerLinkTests : IDisposable
     File.SetLastWriteTime(Path.Combine(dir, _name), fileTime);
   }
 
-  static int FreePort()
-  {
-    TcpListener l = new TcpListener(IPAddress.Loopback, 0);
-    l.Start();
-    int p = ((IPEndPoint)l.LocalEndpoint).Port;
-    l.Stop();
-    return p;
-  }
-
   static bool Wait(Func<bool> _cond)
   {
     DateTime end = DateTime.Now.AddSeconds(15);
@@ -178,7 +153,7 @@ public class CentralServerLinkTests : IDisposable
   [Fact]
   public void NoServerAtAnyAddressEndsInMessage()
   {
-    config.ServerPort = FreePort();
+    config.ServerPort = TestPorts.Free();
     ui.ConnectEnabled = false;
     ctl.LoginToISCP("dcom", "secret", "");
     Assert.True(Wait(() => ui.Said("无法连接到任何一个中心服务器地址")));

@@ -23,25 +23,11 @@ using Xunit;
 
 public class GatewayStartTests : IDisposable
 {
-  private class TestUI : UIInterface, IWorkerEvt
-  {
-    public List<string> Messages = new List<string>();
-    // The level by number: ERROR and Error are one value under two names.
-    public void NewMessage(LogLevel _level, string _message) { lock (Messages) Messages.Add((int)_level + ":" + _message); }
-    public void ChangeCommunicationStateIcon(bool _linkOK) { }
-    public void ChangeCommunicationButtonStatus(bool _connectEnabled, bool _disconnectEnabled) { }
-    public void OnServiceTimeUpdate() { }
-    public void OnLinkOK() { }
-    public void OnFetchFileTaskOk(DateTime _date, ClientFileTask[] _files) { }
-    public void OnFileData(int _fileId) { }
-    public void OnFileOk(int _fileId) { }
-  }
-
   private readonly string dir = Path.Combine(Path.GetTempPath(), "dcom-start-" + Guid.NewGuid().ToString("N"));
   // One log folder for the process: ctlDCOM fixes its thread log paths when it is first made.
   private static readonly string logDir = Path.Combine(Path.GetTempPath(), "dcom-start-log-" + Guid.NewGuid().ToString("N"));
   private readonly ConfigInfoXML config = ConfigInfoXML.GetInstance();
-  private readonly TestUI ui = new TestUI();
+  private readonly FakeWindow ui = new FakeWindow();
 
   public GatewayStartTests()
   {
@@ -64,15 +50,6 @@ public class GatewayStartTests : IDisposable
     try { Directory.Delete(dir, true); } catch (IOException) { }
   }
 
-  private static int freePort()
-  {
-    TcpListener l = new TcpListener(IPAddress.Loopback, 0);
-    l.Start();
-    int port = ((IPEndPoint)l.LocalEndpoint).Port;
-    l.Stop();
-    return port;
-  }
-
   // Where ctlDCOM, made by whichever test came first, writes ThreadState.log; its folder is made again
   // in case that test removed it.
   private static string threadStateLog()
@@ -88,10 +65,10 @@ public class GatewayStartTests : IDisposable
   [Fact]
   public void MainWindow_StartsRunsInitAndQuitSavesSettings()
   {
-    int remotingPort = freePort();
+    int remotingPort = TestPorts.Free();
     string stateLog = threadStateLog();
     DateTime started = DateTime.Now.AddSeconds(-1);
-    config.XMLStreamPort = freePort();
+    config.XMLStreamPort = TestPorts.Free();
     config.StoreFileDateCount = 5;
     config.LogFileDir = Path.Combine(dir, "Log");
     config.Save();

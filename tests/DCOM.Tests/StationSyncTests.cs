@@ -131,15 +131,6 @@ namespace DCOM.Tests
       return s;
     }
 
-    static int freePort()
-    {
-      TcpListener l = new TcpListener(IPAddress.Loopback, 0);
-      l.Start();
-      int port = ((IPEndPoint)l.LocalEndpoint).Port;
-      l.Stop();
-      return port;
-    }
-
     int logCount(string text)
     {
       string log = Path.Combine(backupDir, "Log", ConfigInfoXML.IscpLogWildName.Replace("*", DateTime.Now.ToString("yyyyMMdd")));
@@ -192,7 +183,7 @@ namespace DCOM.Tests
       using (FileStream fs = File.Create(Path.Combine(mainDir, "DCOMConfig.xml")))
         new XmlSerializer(typeof(ConfigInfoXML)).Serialize(fs, cfg);
 
-      int port = freePort();
+      int port = TestPorts.Free();
       Station main = station();
       main.Serve(mainDir, port, true);
       Station backup = station();
@@ -244,7 +235,7 @@ namespace DCOM.Tests
     public void MainNotRunningIsLoggedOnce()
     {
       Station backup = station();
-      backup.Backup(backupDir, freePort(), false);
+      backup.Backup(backupDir, TestPorts.Free(), false);
       backup.Poll();
       backup.Poll();
       // Mono's channel throws RemotingException("Connection refused") where .NET throws SocketException.
@@ -254,7 +245,7 @@ namespace DCOM.Tests
     [Fact]
     public void BackupAddressIsRefusedAndLoggedOnce()
     {
-      int port = freePort();
+      int port = TestPorts.Free();
       station().Serve(Path.Combine(root, "other-backup"), port, false);
       Station backup = station();
       backup.Backup(backupDir, port, false);
@@ -267,7 +258,7 @@ namespace DCOM.Tests
     public void OldMainVersionIsLoggedOnce()
     {
       Station backup = station();
-      backup.Backup(backupDir, freePort(), true);
+      backup.Backup(backupDir, TestPorts.Free(), true);
       backup.Poll();
       backup.Poll();
       Assert.Equal(1, logCount("版本(版本号:20170101)为20180315之前的旧版本"));

@@ -28,18 +28,6 @@ namespace DCOM.Tests
   /// <summary>Terminal requests through RemotingServer, serial numbers and the XML stream users.</summary>
   public class TerminalRequestsTests : IDisposable
   {
-    private class QuietUI : UIInterface, IWorkerEvt
-    {
-      public void NewMessage(LogLevel _level, string _message) { }
-      public void ChangeCommunicationStateIcon(bool _linkOK) { }
-      public void ChangeCommunicationButtonStatus(bool _connectEnabled, bool _disconnectEnabled) { }
-      public void OnServiceTimeUpdate() { }
-      public void OnLinkOK() { }
-      public void OnFetchFileTaskOk(DateTime _date, ClientFileTask[] _files) { }
-      public void OnFileData(int _fileId) { }
-      public void OnFileOk(int _fileId) { }
-    }
-
     private static bool wired;
     private readonly string dir;
     private readonly ConfigInfoXML config = ConfigInfoXML.GetInstance();
@@ -59,7 +47,7 @@ namespace DCOM.Tests
       if (!wired)
       {
         // as frmDCOM does before InitialDCOMSystem
-        ctlDCOM.GetInstance().UiInterface = new QuietUI();
+        ctlDCOM.GetInstance().UiInterface = new FakeWindow();
         ctlDCOM.GetInstance().SetInteractiveInterface();
         wired = true;
       }
@@ -69,15 +57,6 @@ namespace DCOM.Tests
     {
       XMLStreamServer.GetInstance().Quit();
       try { Directory.Delete(dir, true); } catch (IOException) { }
-    }
-
-    private static int freePort()
-    {
-      TcpListener l = new TcpListener(IPAddress.Loopback, 0);
-      l.Start();
-      int port = ((IPEndPoint)l.LocalEndpoint).Port;
-      l.Stop();
-      return port;
     }
 
     private string todaysLog()
@@ -100,7 +79,7 @@ namespace DCOM.Tests
     [Fact]
     public void TerminalGetsSerialNumbersOverRemoting()
     {
-      int port = freePort();
+      int port = TestPorts.Free();
       IDictionary props = new Hashtable();
       props["name"] = "term-tests";
       props["port"] = port;
@@ -229,7 +208,7 @@ namespace DCOM.Tests
 
     private int startXmlStream()
     {
-      config.XMLStreamPort = freePort();
+      config.XMLStreamPort = TestPorts.Free();
       config.Set_XMLSTRMUserInfo(new List<EtyXMLSTRMUIUser> { new EtyXMLSTRMUIUser { UserName = "xml1", Password = "p w" } });
       XMLStreamServer.GetInstance().Start();
       return config.XMLStreamPort;

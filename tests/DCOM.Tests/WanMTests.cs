@@ -53,14 +53,6 @@ namespace DCOM.Tests
 
     public class WanMTests
     {
-        static UInt16 FreePort()
-        {
-            TcpListener l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            UInt16 port = (UInt16)((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
-        }
 
         static CommContext Started(WanMEvents ev, Int32 maxConn = 1024)
         {
@@ -84,7 +76,7 @@ namespace DCOM.Tests
         {
             WanMEvents ev = new WanMEvents();
             CommContext ctx = Started(ev);
-            UInt16 port = FreePort();
+            UInt16 port = (UInt16)TestPorts.Free();
             Listener lsn = ctx.CreateListener(new ListenerConfig { ListenPort = port });
             ev.Wait("ready");
             Assert.Equal(ListenerStatus.LS_Listening, lsn.GetStatus());
@@ -147,7 +139,7 @@ namespace DCOM.Tests
         {
             WanMEvents ev = new WanMEvents();
             CommContext ctx = Started(ev);
-            Connection c = ctx.CreateConnection(new ConnectionConfig(), "127.0.0.1", FreePort());
+            Connection c = ctx.CreateConnection(new ConnectionConfig(), "127.0.0.1", (UInt16)TestPorts.Free());
             Assert.Equal(ErrorCode.CONNECTING_FAILED, ev.Wait("fail").Item3);
             Assert.Equal(ConnectionStatus.CS_DisConnected, c.GetStatus());
             Message m = new Message();
@@ -160,7 +152,7 @@ namespace DCOM.Tests
         {
             WanMEvents ev = new WanMEvents();
             CommContext ctx = Started(ev, 1);
-            UInt16 port = FreePort();
+            UInt16 port = (UInt16)TestPorts.Free();
             ctx.CreateListener(new ListenerConfig { ListenPort = port });
             ev.Wait("ready");
             ctx.CreateListener(new ListenerConfig { ListenPort = port });
@@ -168,7 +160,7 @@ namespace DCOM.Tests
 
             WanMEvents ev2 = new WanMEvents();
             CommContext other = Started(ev2);
-            ctx.CreateConnection(new ConnectionConfig(), "127.0.0.1", FreePort());
+            ctx.CreateConnection(new ConnectionConfig(), "127.0.0.1", (UInt16)TestPorts.Free());
             ev.Wait("fail");
             other.CreateConnection(new ConnectionConfig(), "127.0.0.1", port);
             ev.Wait("accepted");
@@ -183,7 +175,7 @@ namespace DCOM.Tests
         {
             WanMEvents ev = new WanMEvents();
             CommContext ctx = Started(ev);
-            UInt16 port = FreePort();
+            UInt16 port = (UInt16)TestPorts.Free();
             ctx.CreateListener(new ListenerConfig { ListenPort = port });
             ev.Wait("ready");
             Connection c = ctx.CreateConnection(new ConnectionConfig(), "127.0.0.1", port);
