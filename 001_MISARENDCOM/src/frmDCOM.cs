@@ -5,6 +5,8 @@ using MISAREN.DCOM.Business;
 using MISAREN.DCOM.Configuration;
 using MISAREN.DCOM.ControlerInterface;
 using MISAREN.DCOM.FileTranTask;
+using MISAREN.DCOM.MACL;
+using MISAREN.DCOM.WanM;
 using MISAREN.Log;
 
 namespace MISAREN.DCOM
@@ -96,8 +98,14 @@ namespace MISAREN.DCOM
       base.OnFormClosed(e);
     }
 
-    /// <summary>配置管理 (frmDCOM.Config.cs, built with the configuration dialog)</summary>
-    partial void showManageConfig();
+    /// <summary>配置管理</summary>
+    private void showManageConfig()
+    {
+      using (frmManageConfig dlg = new frmManageConfig(new Account(), ctlDCOM.GetInstance().CtlInterface, this))
+      {
+        dlg.ShowDialog(this);
+      }
+    }
 
     private void btnConnect_Click(object sender, EventArgs e)
     {
@@ -155,7 +163,7 @@ namespace MISAREN.DCOM
 
     public void OnServiceTimeUpdate()
     {
-      onUI(new handleOnServiceTimeUpdateDelegate(delegate { lblServiceTime.Text = "服务时间: " + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"); }));
+      onUI(new handleOnServiceTimeUpdateDelegate(delegate { lblServiceTime.Text = "服务时间: " + IscpLogin.GetInstance().ServiceTime.ToString("yyyy-MM-dd HH:mm:ss"); }));
     }
 
     public void OnLinkOK()

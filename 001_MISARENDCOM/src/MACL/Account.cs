@@ -5,6 +5,5 @@ namespace MISAREN.DCOM.MACL
   /// <summary>当前操作员</summary>
   public class Account
   {
-    public string UserName;
   }
 }
