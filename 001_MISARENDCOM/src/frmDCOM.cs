@@ -105,6 +105,8 @@ namespace MISAREN.DCOM
       {
         dlg.ShowDialog(this);
       }
+      if (ForceQuitSystem)
+        Close();
     }
 
     private void btnConnect_Click(object sender, EventArgs e)
@@ -190,7 +192,8 @@ namespace MISAREN.DCOM
       foreach (ClientFileTask task in _files)
       {
         ListViewItem item = new ListViewItem(new string[] { task.CFTInfo.FileId.ToString(), task.CFTInfo.FileName,
-          task.CFTInfo.FileSize.ToString(), task.CFTInfo.FileType, "0%" });
+          task.CFTInfo.FileSize.ToString(), task.CFTInfo.FileType,
+          task.IsFinished ? "完成" : FileTaskManager.GetInstance().GetFileTransPercent(task.CFTInfo.FileId) + "%" });
         item.Name = task.CFTInfo.FileId.ToString();
         lvFileTask.Items.Add(item);
       }

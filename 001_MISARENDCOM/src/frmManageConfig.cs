@@ -2378,9 +2378,7 @@ namespace MISAREN.DCOM
      
         private void cbAutoDnldManualMDTypeFile_CheckedChanged(object sender, EventArgs e)
         {
-            // This compares against the value loaded at start, so switching the box back sets
-            // isDirty to false. That can clear a change made elsewhere.
-            this.isDirty = (this.cbAutoDnldManualMDTypeFile.Checked == this.autoDnldMDTypeFile) ? false : true;
+            this.isDirty |= (this.cbAutoDnldManualMDTypeFile.Checked != this.autoDnldMDTypeFile);
         }
 
         private void c1fgOther_Click(object sender, EventArgs e)
@@ -2530,9 +2528,7 @@ namespace MISAREN.DCOM
 
         private void cbAutoBackup_CheckedChanged(object sender, EventArgs e)
         {
-            // As with the other check boxes, this compares with the loaded value and overwrites
-            // isDirty outright.
-            this.isDirty = (this.cbAutoBackup.Checked == this.autoBackup) ? false : true;
+            this.isDirty |= (this.cbAutoBackup.Checked != this.autoBackup);
         }
 
       
@@ -2584,18 +2580,17 @@ namespace MISAREN.DCOM
             // One handler serves both boxes. The sender decides which loaded rate to compare
             // against.
             int oldRate = (txtBox == this.txtRecvSpeed) ? this.recvRate : this.sendRate;
-            // isDirty is overwritten here, not only set, so an unchanged rate clears it.
-            this.isDirty = (oldRate == temp) ? false : true;
+            this.isDirty |= (oldRate != temp);
         }
 
         private void cbUserEKey_CheckedChanged(object sender, EventArgs e)
         {
-            this.isDirty = (this.cbUserEKey.Checked == this.userEKey) ? false : true;
+            this.isDirty |= (this.cbUserEKey.Checked != this.userEKey);
         }
 
         private void cbIsLogXMLData_CheckedChanged(object sender, EventArgs e)
         {
-            this.isDirty = (this.cbIsLogXMLData.Checked == this.isLogXMLData) ? false : true;
+            this.isDirty |= (this.cbIsLogXMLData.Checked != this.isLogXMLData);
       
         }
 

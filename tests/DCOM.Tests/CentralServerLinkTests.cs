@@ -204,6 +204,22 @@ public class CentralServerLinkTests : IDisposable
     Assert.Equal("notice", Read(ann));
   }
 
+  // The server's file keeps the time the disk gave it (finer than a copy's, which Mono sets to the microsecond).
+  [Fact]
+  public void FileAlreadyHereIsNotFetchedAgainAtNextLogin()
+  {
+    File.WriteAllText(Path.Combine(serverRoot, today, "d.dat"), "new");
+    Login();
+    Assert.True(Wait(() => ui.Said("文件d.dat下载完成")));
+    ctl.LogOffFromISCP(true);
+    Assert.True(Wait(() => ui.ConnectEnabled && !ui.LinkOK));
+    lock (ui.Messages) ui.Messages.Clear();
+    ui.ListCount = -1;
+    Login();
+    Thread.Sleep(500);
+    Assert.False(ui.Said("文件d.dat下载完成"));
+  }
+
   [Fact]
   public void MDTypeFileWaitsUntilAskedFor()
   {

@@ -145,23 +145,40 @@ namespace DCOM.Tests
             Assert.Equal("数据文件", CGlobalDefine.strChmIndex);
         }
 
+        // The dialog as the main window's menu opens it, modal over the main window: after Yes the dialog
+        // closes (else it is disposed here, so the test ends) and the main window with it.
         [Fact]
         public void OkYes_SavesEveryValueToTheSettingsFileAndQuits_ReopenShowsThem()
         {
-            Open();
-            C<RadioButton>("rbDCOMBackupPC").Checked = true;
-            C<IPAddressControlAlias>("ipaddDCOMMainPC").Text = "127.0.0.2";
-            C<CheckBox>("cbAutoBackup").Checked = true;
-            C<CheckBox>("cbStoreTime").Checked = false; // the spinner keeps its 60
-            C<RadioButton>("rbDateTimeYYYYMMDD").PerformClick();
-            TextBox send = C<TextBox>("txtSendSpeed");
-            send.Text = "64";
-            Validated(send);
-            Assert.Equal(1, Modal(() => Press("btnOk"), Say(DialogResult.Yes)));
+            bool mainClosed = false, dlgClosing = false;
+            parent.FormClosed += delegate { mainClosed = true; };
+            int boxes = Modal(() => typeof(frmDCOM).GetMethod("showManageConfig", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(parent, null), f =>
+            {
+                if (!(f is frmManageConfig)) { f.DialogResult = DialogResult.Yes; return; }
+                dlg = (frmManageConfig)f;
+                dlg.FormClosing += (s, e) => dlgClosing = !e.Cancel;
+                // after the timer's tick, which shows no other box while it runs
+                dlg.BeginInvoke(new MethodInvoker(delegate
+                {
+                    C<RadioButton>("rbDCOMBackupPC").Checked = true;
+                    C<IPAddressControlAlias>("ipaddDCOMMainPC").Text = "127.0.0.2";
+                    C<CheckBox>("cbAutoBackup").Checked = true;
+                    C<CheckBox>("cbStoreTime").Checked = false; // the spinner keeps its 60
+                    C<RadioButton>("rbDateTimeYYYYMMDD").PerformClick();
+                    TextBox send = C<TextBox>("txtSendSpeed");
+                    send.Text = "64";
+                    Validated(send);
+                    Press("btnOk");
+                    if (!dlgClosing)
+                        dlg.Dispose();
+                }));
+            });
+            Assert.True(dlgClosing, "the dialog stayed open");
+            Assert.Equal(2, boxes);
             Assert.True(parent.ForceQuitSystem);
+            Assert.True(mainClosed, "the main window stayed open");
 
             // started again: the settings file is read and its values shown
-            dlg.Dispose();
             config.SendRate = 0;
             string reason = "";
             Assert.True(config.LoadEx(ref reason));
@@ -210,6 +227,22 @@ namespace DCOM.Tests
             list.SelectedIndex = 0;
             Assert.Equal(0, Modal(() => Press("btRemoveIP"), Say(DialogResult.OK)));
             Assert.Equal(new[] { "127.0.0.3" }, list.Items.Cast<string>());
+        }
+
+        // An unchanged value that is checked after a change elsewhere keeps that change.
+        [Fact]
+        public void AddIPThenUnchangedRate_OkStillAsksToQuit()
+        {
+            Open();
+            Modal(() => Press("btAddIP"), f =>
+            {
+                f.Controls.OfType<IPAddressControlAlias>().Single().Text = "127.0.0.3";
+                Click(f, "确  定");
+            });
+            Validated(C<TextBox>("txtSendSpeed"));
+            string title = null;
+            Assert.Equal(1, Modal(() => Press("btnOk"), f => { title = f.Text; f.DialogResult = DialogResult.No; }));
+            Assert.Equal("退出程序确认！", title);
         }
 
         [Fact]

@@ -105,7 +105,9 @@ public class GatewayStartTests : IDisposable
         Thread.Sleep(100);
       Assert.True(File.GetLastWriteTime(stateLog) >= started);
 
-      form.OnFetchFileTaskOk(DateTime.Today, new ClientFileTask[] { new ClientFileTask { CFTInfo = new CFTInfo { FileId = 7, FileName = "a.txt", FileType = "TXT" } } });
+      // 8 is complete already (on disk after a new login): it shows so from the list on
+      form.OnFetchFileTaskOk(DateTime.Today, new ClientFileTask[] { new ClientFileTask { CFTInfo = new CFTInfo { FileId = 7, FileName = "a.txt", FileType = "TXT" } },
+        new ClientFileTask { CFTInfo = new CFTInfo { FileId = 8, FileName = "b.txt", FileType = "TXT" }, IsFinished = true } });
       form.OnFileOk(7);
       string[] rows = null, messages = null;
       form.Invoke(new MethodInvoker(delegate
@@ -114,7 +116,7 @@ public class GatewayStartTests : IDisposable
           .Select(i => string.Join("|", i.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text))).ToArray();
         messages = form.Controls.OfType<ListBox>().Single().Items.Cast<object>().Select(o => o.ToString()).ToArray();
       }));
-      Assert.Equal("7|a.txt|0|TXT|完成", Assert.Single(rows));
+      Assert.Equal(new[] { "7|a.txt|0|TXT|完成", "8|b.txt|0|TXT|完成" }, rows);
       Assert.Contains(messages, m => m.Contains("A1.dbf"));
       Assert.Contains("A1.dbf", File.ReadAllText(config.LogFilePath));
 
@@ -155,6 +157,18 @@ public class GatewayStartTests : IDisposable
 
     Assert.Equal(9, config.StoreFileDateCount);
     Assert.Equal(2, ui.Messages.Count(m => m.StartsWith("2:D-COM通信网关系统读取配置文件失败，将采用系统默认配置值，原因:")));
+  }
+
+  // A hand-written file: an absent list keeps its default, a present one (even empty) stands as written.
+  [Fact]
+  public void LoadConfig_PartialFile_AbsentListKeepsDefault()
+  {
+    File.WriteAllText(ConfigInfoXML.ConfigFilePath, "<ConfigInfoXML><XMLStreamPort>18097</XMLStreamPort><ServerIPAddress /></ConfigInfoXML>");
+    ctlDCOM.GetInstance().LoadConfig();
+
+    Assert.Equal(18097, config.XMLStreamPort);
+    Assert.Equal("00", Assert.Single(config.InstGroups).GroupName);
+    Assert.Empty(config.ServerIPAddress);
   }
 
   [Fact]

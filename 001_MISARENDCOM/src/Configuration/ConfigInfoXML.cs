@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 
+using System.Xml;
 using System.Xml.Serialization;
 using MISAREN.DCOM.Entity;
 using MISAREN.DCOM.Entity.XMLStreamUI;
@@ -25,6 +26,7 @@ namespace MISAREN.DCOM.Configuration
     }
 
     // While the file is read the lists start empty: XmlSerializer adds the file's items to a list it finds.
+    // A list whose element the file lacks takes its default in LoadEx.
     [ThreadStatic] private static bool loading;
 
     /// <summary>配置文件</summary>
@@ -78,16 +80,16 @@ namespace MISAREN.DCOM.Configuration
       try
       {
         ConfigInfoXML loaded;
-        using (FileStream fs = File.OpenRead(ConfigFilePath))
-        {
-          loading = true;
-          try { loaded = (ConfigInfoXML)new XmlSerializer(typeof(ConfigInfoXML)).Deserialize(fs); }
-          finally { loading = false; }
-        }
+        XmlDocument doc = new XmlDocument();
+        doc.Load(ConfigFilePath);
+        loading = true;
+        try { loaded = (ConfigInfoXML)new XmlSerializer(typeof(ConfigInfoXML)).Deserialize(new XmlNodeReader(doc)); }
+        finally { loading = false; }
+        ConfigInfoXML defaults = new ConfigInfoXML();
         foreach (System.Reflection.PropertyInfo p in typeof(ConfigInfoXML).GetProperties())
         {
           if (p.CanWrite && p.GetIndexParameters().Length == 0)
-            p.SetValue(this, p.GetValue(loaded, null), null);
+            p.SetValue(this, p.GetValue(null == doc.DocumentElement[p.Name] ? defaults : loaded, null), null);
         }
         return true;
       }
