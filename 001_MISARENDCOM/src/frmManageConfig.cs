@@ -369,6 +369,8 @@ namespace MISAREN.DCOM
             this.initOtherConfigTag();
             this.initXMLTag();
             this.initDCOMMainPCCfgTag();
+            // Filling the pages raises the radio and address handlers, which mark the form changed.
+            this.isDirty = false;
             
             //初始化默认显示的标签页
             this.tabConfig.SelectedTab = this.pageInst;
@@ -1683,10 +1685,6 @@ namespace MISAREN.DCOM
 
             this.autoBackup = this.cbAutoBackup.Checked;
             this.userEKey = this.cbUserEKey.Checked;
-            // This pushes the EKey choice to the IST user configuration each time updateData runs.
-            // That includes the runs before the add-group, add-user and reset-password dialogs,
-            // not only the save.
-            MISAREN.DCOM.ISTUserManagement.ISTUserCfg.UpdateISTEkeyCfg(this.userEKey);
             //服务器地址配置
             sendRate = int.Parse(this.txtSendSpeed.Text);
             recvRate = int.Parse(this.txtRecvSpeed.Text);
@@ -1742,6 +1740,7 @@ namespace MISAREN.DCOM
             this.ctlInterface.SetAutoUploadFileDir(this.autoUploadFileDir);
             this.ctlInterface.SetAutoBackup(this.autoBackup);
             this.ctlInterface.SetUseEKey(this.userEKey);
+            MISAREN.DCOM.ISTUserManagement.ISTUserCfg.UpdateISTEkeyCfg(this.userEKey);
            
 
             //服务器地址配置
@@ -2256,9 +2255,9 @@ namespace MISAREN.DCOM
 
         private void c1fgInstGroup_CellButtonClick(object sender, C1.Win.C1FlexGrid.RowColEventArgs e)
             {
-            // The folder dialog is shared by the three grids. An empty selected path leaves the
-            // cell unchanged, and so does picking the folder already in it.
-            folderBrowserDialog.ShowDialog();
+            // The folder dialog is shared by the three grids and keeps its last pick, so a
+            // cancelled dialog, an empty path or the folder already in the cell changes nothing.
+            if (folderBrowserDialog.ShowDialog() != DialogResult.OK) return;
       
             if (
                 (folderBrowserDialog.SelectedPath != "") && 
@@ -2286,7 +2285,7 @@ namespace MISAREN.DCOM
             }
         private void c1fgBizFile_CellButtonClick(object sender, C1.Win.C1FlexGrid.RowColEventArgs e)
             {
-            folderBrowserDialog.ShowDialog();
+            if (folderBrowserDialog.ShowDialog() != DialogResult.OK) return;
             if (
                 folderBrowserDialog.SelectedPath != "" &&
                 (this.c1fgBizFile[e.Row, e.Col] as string != folderBrowserDialog.SelectedPath)
@@ -2299,7 +2298,7 @@ namespace MISAREN.DCOM
 
         private void c1fgAnnounce_CellButtonClick(object sender, C1.Win.C1FlexGrid.RowColEventArgs e)
             {
-            folderBrowserDialog.ShowDialog();
+            if (folderBrowserDialog.ShowDialog() != DialogResult.OK) return;
             if (
                 folderBrowserDialog.SelectedPath != "" &&
                 (this.c1fgAnnounce[e.Row, e.Col] as string != folderBrowserDialog.SelectedPath)
@@ -2345,6 +2344,7 @@ namespace MISAREN.DCOM
                 addInstGroupToInstTag(addInstGroup.InstGroupValue);
                 this.isDirty = true;
             }
+            addInstGroup.Dispose();
         }
 
         private void btDeleteGroup_Click(object sender, EventArgs e)
@@ -2419,7 +2419,7 @@ namespace MISAREN.DCOM
 
         private void btAutoUploadFileDir_Click(object sender, EventArgs e)
         {
-            this.selectFolder.ShowDialog();
+            if (this.selectFolder.ShowDialog() != DialogResult.OK) return;
             if (string.IsNullOrEmpty(selectFolder.SelectedPath) == false
                 && string.Compare(this.txtAutoUploadFileDir.Text.Trim(), this.selectFolder.SelectedPath, true) != 0)
             {
@@ -2514,13 +2514,17 @@ namespace MISAREN.DCOM
         private void txtAutoUploadFileDir_Validated(object sender, EventArgs e)
         {
             string grpPath = this.txtAutoUploadFileDir.Text.Trim();
-            // This only reverts the text. It does not set isDirty; that is left to the browse
-            // button.
+            // A missing folder reverts the text; an existing one other than the loaded folder is
+            // a change.
             if (!Directory.Exists(grpPath))
             {
                 this.txtAutoUploadFileDir.Text = this.oldAutoUploadFileDir;
                 MessageBox.Show("手动上传文件目录不存在，请重新选择数据文件目录", "手动上传文件目录错误",
                     MessageBoxButtons.OK, MessageBoxIcon.Warning);
+            }
+            else if (0 != string.Compare(this.autoUploadFileDir, grpPath))
+            {
+                this.isDirty = true;
             }
 
           
@@ -2545,6 +2549,7 @@ namespace MISAREN.DCOM
                 this.lbIPAddress.SelectedIndex = this.lbIPAddress.Items.Count - 1;
                 this.isDirty = true;
             }
+            frmAddIP.Dispose();
         }
 
         private void btRemoveIP_Click(object sender, EventArgs e)
@@ -2607,7 +2612,7 @@ namespace MISAREN.DCOM
                 addXMLUserToXMLUserTag(addXMLUser.XmlStrmUIUser);
                 this.isDirty = true;
             }
-      
+            addXMLUser.Dispose();
         }
 
         private void btDelXMLUser_Click(object sender, EventArgs e)
@@ -2660,7 +2665,7 @@ namespace MISAREN.DCOM
                 addXMLUserToXMLUserTag(addXMLUser.XmlStrmUIUser);
                 this.isDirty = true;
             }
-      
+            addXMLUser.Dispose();
         }
         private void rbDateTimeFocus()
         {
@@ -2732,7 +2737,8 @@ namespace MISAREN.DCOM
 
         /// <summary>
         /// CheckedChanged fires on both radio buttons during one switch, once on the button losing
-        /// its check and once on the one gaining it. Both paths mark the form changed.
+        /// its check and once on the one gaining it. Both paths mark the form changed (the
+        /// constructor clears what its own filling marked).
         /// </summary>
         private void rbDCOMMainPC_CheckedChanged(object sender, EventArgs e)
         {
@@ -2753,7 +2759,7 @@ namespace MISAREN.DCOM
 
         private void ipaddDCOMMainPC_TextChanged(object sender, EventArgs e)
         {
-            // Any change to the address text counts, including changes made by code.
+            // Any change to the address text counts; the one made while filling the page is cleared.
             this.isDirty = true;
         }
 

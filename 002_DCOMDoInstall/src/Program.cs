@@ -119,16 +119,16 @@ namespace DCOMDoInstall {
                 DirectoryInfo kInstallDir = new DirectoryInfo( kAppPath );
                 FileInfo[]    kFiles      = kInstallDir.GetFiles();
                 foreach( FileInfo kInfo in kFiles ) {
-                    // Keeps the packages, the uninstaller, the runtime installer and any file with
-                    // no extension. Everything else at the top level of the install folder is
-                    // removed. Subfolders are not touched.
+                    // Keeps the packages, the uninstaller, the runtime installer, the .url shortcuts
+                    // and any file with no extension. Everything else at the top level of the
+                    // install folder is removed. Subfolders are not touched.
                     if( string.Compare( kInfo.Name, "NF2For64Bit.zip", true )  != 0
                      && string.Compare( kInfo.Name, "NF2For32Bit.zip", true )  != 0
                      && string.Compare( kInfo.Name, "NF4For64Bit.zip", true )  != 0
                      && string.Compare( kInfo.Name, "uninst.exe", true )       != 0
                      && string.Compare( kInfo.Name, "vcredist_x64_vc2013.exe", true )  != 0
                      && string.IsNullOrEmpty( kInfo.Extension ) == false
-                     && string.Compare(  kInfo.Extension, "url" ) != 0 ) {
+                     && string.Compare(  kInfo.Extension, ".url", true ) != 0 ) {
                         if( File.Exists( kInfo.FullName ) ) {
                             File.Delete( kInfo.FullName );
                         }
@@ -177,6 +177,10 @@ namespace DCOMDoInstall {
                         File.Delete( kAppPath + "\\OnlineUpgrater\\OnlineUpgrate40.cfg" );
                     }
                 } else if( 4 == Environment.Version.Major ) {
+                    // The package and the C++ runtime are 64-bit only.
+                    if( 8 != IntPtr.Size ) {
+                        throw new Exception( "D-COM网关程序不支持32位版本操作系统" );
+                    }
                     kIsUnZipFile  = true;
 
                     // 解压缩文件
@@ -253,7 +257,7 @@ namespace DCOMDoInstall {
 
             String kOldCurrentDir = Environment.CurrentDirectory;
             Environment.CurrentDirectory = _workDir;
-            // Failures are logged and not rethrown, so Main still reports a successful install.
+            // Failures are logged and rethrown, so Main reports the install as failed.
             try {
                 System.Diagnostics.Process kProcess = new System.Diagnostics.Process();
                 kProcess.StartInfo.FileName = "vcredist_x64_vc2013.exe";
@@ -269,6 +273,7 @@ namespace DCOMDoInstall {
             } catch( Exception e ) {
                 Console.WriteLine( "安装C++11运行时库失败，原因:"+ e.Message + "，位置:" + e.StackTrace + "(" + e.GetType().ToString() + "类型异常)" );
                 LogWriter.WriteLine( "安装C++11运行时库失败，原因:"+ e.Message + "，位置:" + e.StackTrace + "(" + e.GetType().ToString() + "类型异常)" );
+                throw;
             }
             Console.WriteLine( "安装C++11运行时库(vcredist_x64_vc2013.exe)完成"  );
             LogWriter.WriteLine( "安装C++11运行时库(vcredist_x64_vc2013.exe)完成"  );

@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.Serialization;
 
 /// <summary>
 /// Serializable so the exception can cross application domain boundaries like other framework
@@ -18,6 +19,11 @@ public sealed class UnmanagedOutOfMemoryException : ApplicationException
 
     public UnmanagedOutOfMemoryException(string message, Exception exception)
         : base(message, exception)
+    {
+    }
+
+    private UnmanagedOutOfMemoryException(SerializationInfo info, StreamingContext context)
+        : base(info, context)
     {
     }
 }

@@ -266,7 +266,9 @@ namespace DCOM.Tests
             Assert.False(dlg.Visible);
             Assert.False(File.Exists(ConfigInfoXML.ConfigFilePath));
 
-            Open(); // nothing changed: closes without a question
+            config.IsDCOMMainPC = false;
+            config.DCOMMainPCAddress = "127.0.0.2";
+            Open(); // nothing changed (a backup station, the main's address filled in): closes without a question
             Assert.Equal(0, Modal(() => Press("btnCancel"), Say(DialogResult.Cancel)));
             Assert.False(dlg.Visible);
         }
@@ -367,6 +369,32 @@ namespace DCOM.Tests
             C1FlexGrid data = C<C1FlexGrid>("c1fgBizFile");
             Assert.Equal(1, Edit(data, 1, 0, Path.Combine(dir, "missing")));
             Assert.Equal(Sub("data"), data[1, 0]);
+        }
+
+        // The shared folder dialog still holds an earlier pick when it is cancelled; a typed upload
+        // folder that exists is a change that OK saves.
+        [Fact]
+        public void Folders_CancelledBrowseKeepsTheCell_TypedUploadFolderIsAChange()
+        {
+            Open();
+            var browse = (FolderBrowserDialog)typeof(frmManageConfig).GetField("folderBrowserDialog", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dlg);
+            browse.SelectedPath = Sub("picked");
+            C<TabControl>("tabConfig").SelectedTab = C<TabPage>("pageAnnounce");
+            C1FlexGrid anno = C<C1FlexGrid>("c1fgAnnounce");
+            ((DataGridView)anno).CurrentCell = ((DataGridView)anno)[0, 0];
+            Assert.True(anno.BeginEdit(true));
+            Button button = anno.Controls.OfType<Button>().Single(); // not selectable, so clicked as the mouse does
+            Assert.Equal(1, Modal(() => typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(button, new object[] { EventArgs.Empty }), Say(DialogResult.Cancel)));
+            Assert.Equal(Sub("anno"), anno[1, 0]);
+
+            TextBox upload = C<TextBox>("txtAutoUploadFileDir");
+            C<TabControl>("tabConfig").SelectedTab = C<TabPage>("c1fgOther");
+            upload.Focus();
+            upload.Text = Sub("up2");
+            Validated(upload);
+            string title = null;
+            Assert.Equal(1, Modal(() => Press("btnOk"), f => { title = f.Text; f.DialogResult = DialogResult.No; }));
+            Assert.Equal("退出程序确认！", title);
         }
     }
 }

@@ -67,6 +67,11 @@ namespace DCOM.Tests
                 foreach (string name in new[] { "D-COM.exe", "D-COM.Config", "readme.txt" })
                     using (StreamWriter w = new StreamWriter(z.CreateEntry(name).Open())) w.Write(name);
 
+            // the runtime installer that the install folder holds, here a script that ends at once
+            string vcredist = Path.Combine(m_dir, "vcredist_x64_vc2013.exe");
+            File.WriteAllText(vcredist, "#!/bin/sh\nexit 0\n");
+            Process.Start("chmod", "+x " + vcredist).WaitForExit();
+
             string output = Run("安装成功结束");
 
             Assert.Contains("安装成功结束", output);
@@ -82,7 +87,8 @@ namespace DCOM.Tests
             Assert.Equal(new[] { Path.Combine(m_dir, "OnlineUpgrater", "OnlineUpgrate.cfg") },
                 Directory.GetFiles(Path.Combine(m_dir, "OnlineUpgrater")));
             string log = File.ReadAllText(Path.Combine(m_dir, "DCOMDoInstall", "InstallLog.txt"));
-            Assert.Contains("安装C++11运行时库失败", log);
+            Assert.Contains("开始安装C++11运行时库", log);
+            Assert.DoesNotContain("安装C++11运行时库失败", log);
             Assert.Contains("NF4For64Bit.zip解压完成", log);
         }
 

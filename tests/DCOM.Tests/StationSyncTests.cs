@@ -232,6 +232,24 @@ namespace DCOM.Tests
     }
 
     [Fact]
+    public void WhatTheBackupFailedToStoreIsPulledAtTheNextPoll()
+    {
+      var (main, backup) = twoStations();
+      // the backup cannot write these two stores (a folder stands in their place)
+      Directory.CreateDirectory(backupIST("AccountCfg.xml"));
+      Directory.CreateDirectory(backupIST(Path.Combine("BIZ", "B1.xml")));
+      backup.Poll();
+      Assert.Equal(1, logCount("资金账户配置数据失败！原因:"));
+      Directory.Delete(backupIST("AccountCfg.xml"));
+      backup.Poll();
+      Assert.Equal(File.ReadAllText(mainIST("AccountCfg.xml")), File.ReadAllText(backupIST("AccountCfg.xml")));
+      Assert.Equal(1, logCount("B1业务(XML指令)上行指令缓存数据失败！原因:"));
+      Directory.Delete(backupIST(Path.Combine("BIZ", "B1.xml")));
+      backup.Poll();
+      Assert.Equal("<biz>1</biz>", File.ReadAllText(backupIST(Path.Combine("BIZ", "B1.xml"))));
+    }
+
+    [Fact]
     public void MainNotRunningIsLoggedOnce()
     {
       Station backup = station();

@@ -85,6 +85,10 @@ namespace DCOM.Tests
             Connection client = ctx.CreateConnection(ccfg, "127.0.0.1", port);
             Connection server = ev.Wait("accepted").Item2;
             Assert.True(client == ev.Wait("ok").Item2);
+            Connection noConn = null;
+            Listener noLsn = null;
+            Assert.True(noConn == null && noLsn == null);
+            Assert.False(noConn != null || noLsn != null || client == null || lsn == null);
             Assert.Equal(ConnectionStatus.CS_Connected, client.GetStatus());
             Assert.NotEqual(client.GetId(), server.GetId());
             Assert.Equal(4u << 20, client.GetMsgBufAval(2));

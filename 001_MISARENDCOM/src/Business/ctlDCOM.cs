@@ -206,10 +206,9 @@ namespace MISAREN.DCOM.Business
     {
       if (null == _tarFileStream)//表示没有打开文件，打开文件
       {
-        // OpenOrCreate does not truncate or append, so a file left by an earlier run is
-        // overwritten from its first byte.
+        // Append keeps a file left by an earlier run whole; the size check below cuts it back.
         _tarFileStream = new FileStream(_fileName,
-         FileMode.OpenOrCreate, FileAccess.Write);
+         FileMode.Append, FileAccess.Write);
 
         _tarStreamWriter = new StreamWriter(_tarFileStream);
 
@@ -803,27 +802,19 @@ namespace MISAREN.DCOM.Business
     private Thread loginThread = null;
 
     /// <summary>
-    /// Thread body for asyncLoginToISCP; it reads the credentials from the fields below.
+    /// Thread body for asyncLoginToISCP, with the credentials of its own call.
     /// </summary>
-    private void loginToISCPThread()
+    private void loginToISCPThread(string _userName, string _passWord, string _thumbprint)
     {
-      IscpLogin.GetInstance().DoLogin(threadParaUserName, threadParaPassword, threadThumbprint);
+      IscpLogin.GetInstance().DoLogin(_userName, _passWord, _thumbprint);
     }
 
-    private string threadParaUserName;
-    private string threadParaPassword;
-    private string threadThumbprint;
-
     /// <summary>
-    /// ThreadStart takes no arguments, so the credentials are passed through fields; a second call
-    /// before the thread reads them replaces them.
+    /// Each thread gets the credentials of its own call, so a second call cannot replace them.
     /// </summary>
     private void asyncLoginToISCP(string _userName, string _passWord, string _thumbprint)
     {
-      this.threadParaUserName = _userName;
-      this.threadParaPassword = _passWord;
-      this.threadThumbprint = _thumbprint;
-      loginThread = new Thread(new ThreadStart(this.loginToISCPThread));
+      loginThread = new Thread(delegate () { this.loginToISCPThread(_userName, _passWord, _thumbprint); });
       loginThread.Start();
     }
 

@@ -143,7 +143,6 @@ namespace MISAREN.DCOM.SyncDCOMMainPC
                             {
                                 logger.PublishMsg(LogLevel.Info, true, "SyncDCOMMainPCLog:开始同步D-COM网关主用机器(IP地址:" + ConfigInfoXML.GetInstance().DCOMMainPCAddress + ")资金账户配置数据！");
 
-                                accountUpdateTime = tmpinfo.LastTime;
                                 
                                 Object accountDcData = null;
                                 SYNC_DCOMMainPC_RETURNTYPE accounGetDcDataRet = r_service.SyncDCOMMainPC_GetData(SYNC_DCOMMainPC_TYPE.AccountCfg, "", out accountDcData);
@@ -160,6 +159,7 @@ namespace MISAREN.DCOM.SyncDCOMMainPC
                                 EtySyncDCOMMainPC_AccountData accountdata = accountDcData as EtySyncDCOMMainPC_AccountData;
                                 ISTCfg istcfg = new ISTCfg();
                                 istcfg.Save(accountdata);
+                                accountUpdateTime = tmpinfo.LastTime;
 
                                 logger.PublishMsg(LogLevel.Info, true, "SyncDCOMMainPCLog:完成同步D-COM网关主用机器(IP地址:" + ConfigInfoXML.GetInstance().DCOMMainPCAddress + ")资金账户配置数据！");
                             }
@@ -181,7 +181,6 @@ namespace MISAREN.DCOM.SyncDCOMMainPC
                             {
                                 logger.PublishMsg(LogLevel.Info, true, "SyncDCOMMainPCLog:开始同步D-COM网关主用机器(IP地址:" + ConfigInfoXML.GetInstance().DCOMMainPCAddress + ")用户配置数据！");
 
-                                userUpdateTime = tmpinfo.LastTime;
 
                                 Object userDcData = null;
                                 SYNC_DCOMMainPC_RETURNTYPE userGetDcDataRet = r_service.SyncDCOMMainPC_GetData(SYNC_DCOMMainPC_TYPE.UserCfg, "", out userDcData);
@@ -197,6 +196,7 @@ namespace MISAREN.DCOM.SyncDCOMMainPC
 
                                 UserDataSet userdata = userDcData as UserDataSet;
                                 ISTUserCfg.Save(userdata);
+                                userUpdateTime = tmpinfo.LastTime;
 
                                 logger.PublishMsg(LogLevel.Info, true, "SyncDCOMMainPCLog:完成同步D-COM网关主用机器(IP地址:" + ConfigInfoXML.GetInstance().DCOMMainPCAddress + ")用户配置数据！");
 
@@ -219,7 +219,6 @@ namespace MISAREN.DCOM.SyncDCOMMainPC
                             {
                                 logger.PublishMsg(LogLevel.Info, true, "SyncDCOMMainPCLog:开始同步D-COM网关主用机器(IP地址:" + ConfigInfoXML.GetInstance().DCOMMainPCAddress + ")RTGS配置数据！");
 
-                                rtgsUpdateTime = tmpinfo.LastTime;
                                 
                                 Object rtgsDcData = null;
                                 SYNC_DCOMMainPC_RETURNTYPE rtgsGetDcDataRet = r_service.SyncDCOMMainPC_GetData(SYNC_DCOMMainPC_TYPE.RTGSCfg, "", out rtgsDcData);
@@ -235,6 +234,7 @@ namespace MISAREN.DCOM.SyncDCOMMainPC
 
                                 RTGSConfigDS rtgsdata = rtgsDcData as RTGSConfigDS;
                                 ISTManageVoucher.SaveRTGSCfgFile(rtgsdata);
+                                rtgsUpdateTime = tmpinfo.LastTime;
 
                                 logger.PublishMsg(LogLevel.Info, true, "SyncDCOMMainPCLog:完成同步D-COM网关主用机器(IP地址:" + ConfigInfoXML.GetInstance().DCOMMainPCAddress + ")RTGS配置数据！");
 
@@ -257,7 +257,6 @@ namespace MISAREN.DCOM.SyncDCOMMainPC
                             {
                                 logger.PublishMsg(LogLevel.Info, true, "SyncDCOMMainPCLog:开始同步D-COM网关主用机器(IP地址:" + ConfigInfoXML.GetInstance().DCOMMainPCAddress + ")资金上行指令缓存数据！");
 
-                                voucherUpdateTime = tmpinfo.LastTime;
 
                                 Object voucherDcData = null;
                                 SYNC_DCOMMainPC_RETURNTYPE voucherGetDcDataRet = r_service.SyncDCOMMainPC_GetData(SYNC_DCOMMainPC_TYPE.ZJSXVoucherCache, "", out voucherDcData);
@@ -273,6 +272,7 @@ namespace MISAREN.DCOM.SyncDCOMMainPC
 
                                 VoucherDataSet voucherdata = voucherDcData as VoucherDataSet;
                                 ISTManageVoucher.Save(voucherdata);
+                                voucherUpdateTime = tmpinfo.LastTime;
 
                                 logger.PublishMsg(LogLevel.Info, true, "SyncDCOMMainPCLog:完成同步D-COM网关主用机器(IP地址:" + ConfigInfoXML.GetInstance().DCOMMainPCAddress + ")资金上行指令缓存数据！");
 
@@ -304,7 +304,6 @@ namespace MISAREN.DCOM.SyncDCOMMainPC
                             {
                                 logger.PublishMsg(LogLevel.Info, true, "SyncDCOMMainPCLog:开始同步D-COM网关主用机器(IP地址:" + ConfigInfoXML.GetInstance().DCOMMainPCAddress + ")" + tmpinfo.BizName + "业务(XML指令)上行指令缓存数据！");
 
-                                xmlUpdateTime[tmpinfo.BizName] = tmpinfo.LastTime;
 
                                 Object voucherDcData = null;
                                 SYNC_DCOMMainPC_RETURNTYPE voucherGetDcDataRet = r_service.SyncDCOMMainPC_GetData(SYNC_DCOMMainPC_TYPE.BizVoucherCache, tmpinfo.BizName, out voucherDcData);
@@ -320,6 +319,7 @@ namespace MISAREN.DCOM.SyncDCOMMainPC
 
                                 BizInfo bizVoucherData = voucherDcData as BizInfo;
                                 ISTManageBIZ.Save(bizVoucherData);
+                                xmlUpdateTime[tmpinfo.BizName] = tmpinfo.LastTime;
 
                                 logger.PublishMsg(LogLevel.Info, true, "SyncDCOMMainPCLog:完成同步D-COM网关主用机器(IP地址:" + ConfigInfoXML.GetInstance().DCOMMainPCAddress + ")" + tmpinfo.BizName + "业务(XML指令)上行指令缓存数据！");
 
@@ -351,7 +351,6 @@ namespace MISAREN.DCOM.SyncDCOMMainPC
                             {
                                 logger.PublishMsg(LogLevel.Info, true, "SyncDCOMMainPCLog:开始同步D-COM网关主用机器(IP地址:" + ConfigInfoXML.GetInstance().DCOMMainPCAddress + ")DCOM配置数据(" + tmpinfo.BizName + ")数据！");
 
-                                dcomCfgUpdateTime[tmpinfo.BizName] = tmpinfo.LastTime;
 
                                 Object voucherDcData = null;
                                 SYNC_DCOMMainPC_RETURNTYPE voucherGetDcDataRet = r_service.SyncDCOMMainPC_GetData(SYNC_DCOMMainPC_TYPE.DCOMCfgData, tmpinfo.BizName, out voucherDcData);
@@ -398,7 +397,7 @@ namespace MISAREN.DCOM.SyncDCOMMainPC
 
                                     ConfigInfoXML.GetInstance().Save();
                                 }
-
+                                dcomCfgUpdateTime[tmpinfo.BizName] = tmpinfo.LastTime;
 
                                 logger.PublishMsg(LogLevel.Info, true, "SyncDCOMMainPCLog:完成同步D-COM网关主用机器(IP地址:" + ConfigInfoXML.GetInstance().DCOMMainPCAddress + ")DCOM配置数据(" + tmpinfo.BizName + ")！");
 

@@ -171,9 +171,8 @@ namespace misaren.WanM.DotNetWanM
 
         public static unsafe bool operator ==(Connection a, Connection b)
         {
-            // A null on either side gives false, so null == null is also false; callers must test
-            // for null with ReferenceEquals.
-            if((object)a == null || (object)b == null) return false;
+            // A null on either side is equal only to another null.
+            if((object)a == null || (object)b == null) return (object)a == (object)b;
 
             misaren.WanM.Connection* tmp = b.m_conn;
             bool rtn = ConnIsEqual(a.m_conn, tmp);
@@ -186,7 +185,7 @@ namespace misaren.WanM.DotNetWanM
 
         public static bool operator !=(Connection a, Connection b)
         {
-            // Inherits the null rule above, so null != null is true.
+            // Inherits the null rule above, so null != null is false.
             return !(a == b);
         }
 

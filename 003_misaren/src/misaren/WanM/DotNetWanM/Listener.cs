@@ -79,8 +79,8 @@ namespace misaren.WanM.DotNetWanM
 
         public static unsafe bool operator ==(Listener a, Listener b)
         {
-            // A null on either side gives false, so null == null is false as well.
-            if ((object)a == null || (object)b == null) return false;
+            // A null on either side is equal only to another null.
+            if ((object)a == null || (object)b == null) return (object)a == (object)b;
 
             misaren.WanM.Listener* tmp = b.m_listener;
             bool rtn = ListenerIsEqual(a.m_listener, tmp);
