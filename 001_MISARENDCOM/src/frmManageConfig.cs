@@ -2061,7 +2061,7 @@ namespace MISAREN.DCOM
                 {
                 // Values are trimmed before checking, so " A1 " counts as the 2-character name
                 // "A1".
-                string name = ((Object)this.c1fgInstGroup.Rows[e.Row][e.Col]).ToString().Trim();
+                string name = this.c1fgInstGroup.Rows[e.Row][e.Col].ToString().Trim();
 
                 //检查分组名是不是长度合法
                 if (name.Length != 2)
@@ -2101,7 +2101,7 @@ namespace MISAREN.DCOM
                 //检查目录是不是存在
 
                 //实时交易指令组织结构
-                string grpPath = ((Object)this.c1fgInstGroup.Rows[e.Row][e.Col]).ToString().Trim();
+                string grpPath = this.c1fgInstGroup.Rows[e.Row][e.Col].ToString().Trim();
                 // A new group folder must already exist on disk. The dialog never creates it.
                 if (!Directory.Exists(grpPath))
                     {
@@ -2130,7 +2130,7 @@ namespace MISAREN.DCOM
 
             // The row is marked changed only when the committed text differs from the value saved
             // in BeforeEdit. A rejected edit is restored to that value and so does not count.
-            if (0 != string.Compare(this.editTemp, ((Object)this.c1fgInstGroup.Rows[e.Row][e.Col]).ToString().Trim()))
+            if (0 != string.Compare(this.editTemp, this.c1fgInstGroup.Rows[e.Row][e.Col].ToString().Trim()))
                 {
                 this.isDirty = true;
                 }
@@ -2470,7 +2470,7 @@ namespace MISAREN.DCOM
 
         private void c1fgBizFile_AfterEdit(object sender, C1.Win.C1FlexGrid.RowColEventArgs e)
             {
-            string grpPath = ((Object)c1fgBizFile.Rows[e.Row][e.Col]).ToString().Trim();
+            string grpPath = c1fgBizFile.Rows[e.Row][e.Col].ToString().Trim();
             // A typed folder that does not exist is replaced by the old value, but the comparison
             // below still uses the rejected text. It therefore marks the form changed as well.
             if (!Directory.Exists(grpPath))
@@ -2488,7 +2488,7 @@ namespace MISAREN.DCOM
 
         private void c1fgAnnounce_AfterEdit(object sender, C1.Win.C1FlexGrid.RowColEventArgs e)
             {
-            string grpPath = ((Object)c1fgAnnounce.Rows[e.Row][e.Col]).ToString().Trim();
+            string grpPath = c1fgAnnounce.Rows[e.Row][e.Col].ToString().Trim();
             if (!Directory.Exists(grpPath))
                 {
                 // Same rule as the data folder: an unknown folder is reverted to the path captured
