@@ -1351,10 +1351,9 @@ namespace MISAREN.DCOM
         private void gridServer_BeforeEdit(object sender, C1.Win.C1FlexGrid.RowColEventArgs e)
         {
            
-            int theRow = e.Row;
             // Only row 2 of the server grid gets the normal/test mode drop-down. Other rows edit
             // as plain text.
-            if (theRow == 2)
+            if (e.Row == 2)
             {
                 this.gridServer.Cols[e.Col].ComboList = "正常模式|测试模式";
             }
@@ -1852,8 +1851,7 @@ namespace MISAREN.DCOM
                 return;
             }
 
-            bool isPass = this.validateData();
-            if (!isPass) { return; }
+            if (!this.validateData()) { return; }
 
             // Saving happens only inside handleExistProg, after the user agrees to exit. Answering
             // No leaves the dialog open with the edits unsaved.
