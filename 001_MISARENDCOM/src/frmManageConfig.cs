@@ -1626,11 +1626,11 @@ namespace MISAREN.DCOM
         {
             //XML流接口配置
             this.xmlStrmUIUsers=new List<EtyXMLSTRMUIUser>();
-            foreach (ListViewItem itemNew in this.lvXMLUser.Items)
+            foreach (ListViewItem item in this.lvXMLUser.Items)
             {
                 // The list is rebuilt from the ListView item tags, so the rows shown are the only
                 // source of the saved user list.
-                this.xmlStrmUIUsers.Add(itemNew.Tag as EtyXMLSTRMUIUser);
+                this.xmlStrmUIUsers.Add(item.Tag as EtyXMLSTRMUIUser);
             }
             //实时指令组织结构
             RowCollection instGroups = c1fgInstGroup.Rows;
@@ -1864,22 +1864,22 @@ namespace MISAREN.DCOM
         private bool validateData()
         {
 
-            foreach (Row gridBCOMRow in this.c1fgInstGroup.Rows)
+            foreach (Row row in this.c1fgInstGroup.Rows)
             {
-                foreach (Row tempgRow in this.c1fgInstGroup.Rows)
+                foreach (Row otherRow in this.c1fgInstGroup.Rows)
                 {
                     // Pairs with the same group name are skipped, which also keeps a row from
                     // being compared with itself. Only different groups pointing at one folder are
                     // reported.
-                    if (string.Compare(tempgRow[LVITEM_COL_INSTGROUPNAME_IDX] as string,
-                            gridBCOMRow[LVITEM_COL_INSTGROUPNAME_IDX] as string) == 0)
+                    if (string.Compare(otherRow[LVITEM_COL_INSTGROUPNAME_IDX] as string,
+                            row[LVITEM_COL_INSTGROUPNAME_IDX] as string) == 0)
                         continue;
 
-                    if (string.Compare(tempgRow[LVITEM_COL_INSTGROUPPATH_IDX] as string,
-                        gridBCOMRow[LVITEM_COL_INSTGROUPPATH_IDX] as string) == 0)
+                    if (string.Compare(otherRow[LVITEM_COL_INSTGROUPPATH_IDX] as string,
+                        row[LVITEM_COL_INSTGROUPPATH_IDX] as string) == 0)
                     {
-                        string content = tempgRow[LVITEM_COL_INSTGROUPNAME_IDX] + "分组与"
-                            + gridBCOMRow[LVITEM_COL_INSTGROUPNAME_IDX] + "分组的分组目录重复，请重新选择一个不同的分组目录。";
+                        string content = otherRow[LVITEM_COL_INSTGROUPNAME_IDX] + "分组与"
+                            + row[LVITEM_COL_INSTGROUPNAME_IDX] + "分组的分组目录重复，请重新选择一个不同的分组目录。";
                         MessageBox.Show(content, "分组目录重复",
                                     MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                         // This stops at the first duplicate. The user fixes it and presses OK
@@ -2077,14 +2077,14 @@ namespace MISAREN.DCOM
                 else
                     {
                     //分组名称不能重复
-                    foreach (Row rowNew in this.c1fgInstGroup.Rows)
+                    foreach (Row row in this.c1fgInstGroup.Rows)
                         {
                         // The row being edited is skipped, so re-entering the same name is not
                         // reported as a duplicate.
-                        if (rowNew.Index == e.Row)
+                        if (row.Index == e.Row)
                             continue;
 
-                        if (0 == string.Compare((rowNew[0] as string), name))
+                        if (0 == string.Compare((row[0] as string), name))
                             {
                             this.c1fgInstGroup.Rows[e.Row][e.Col] = editTemp;
                             MessageBox.Show(name + "分组名重复，请输入一个不同的分组名。", "分组名重复",
@@ -2110,12 +2110,12 @@ namespace MISAREN.DCOM
                 else
                     {
                     //分组目录不能重复
-                    foreach (Row rowNew in this.c1fgInstGroup.Rows)
+                    foreach (Row row in this.c1fgInstGroup.Rows)
                         {
-                        if (rowNew.Index == e.Row)
+                        if (row.Index == e.Row)
                             continue;
 
-                        if (0 == string.Compare((rowNew[1] as string), grpPath))
+                        if (0 == string.Compare((row[1] as string), grpPath))
                             {
                             this.c1fgInstGroup.Rows[e.Row][e.Col] = editTemp;
                             MessageBox.Show(grpPath + "分组目录重复，请重新选择一个不同的分组目录。", "分组目录重复",
@@ -2212,13 +2212,13 @@ namespace MISAREN.DCOM
                     // unique across groups.
                     List<string> noSelCodeStr = EtyLSNumPrefix.GetNonSelectedLSValue(selValue);
                     this.cbFJYLSNum.Items.Clear();
-                    foreach (string tempStr in noSelCodeStr)
+                    foreach (string prefix in noSelCodeStr)
                         {
-                        this.cbFJYLSNum.Items.Add(tempStr);
+                        this.cbFJYLSNum.Items.Add(prefix);
                         }
                     this.cbFJYLSNum.SelectedItem = EtyLSNumPrefix.ConvertLSValueToString(needRemoveValue);
                     }
-                catch (Exception eInt32)
+                catch (Exception)
                     {
                     FileTranTask.FileTaskManager.GetInstance().Logger.PublishMsg(LogLevel.ERROR, "流水号错误，流水号值:" + this.c1fgInstGroup.Rows[e.Row][e.Col]);
                     }
@@ -2468,17 +2468,17 @@ namespace MISAREN.DCOM
 
         private void c1fgBizFile_AfterEdit(object sender, C1.Win.C1FlexGrid.RowColEventArgs e)
             {
-            string grpPath = c1fgBizFile.Rows[e.Row][e.Col].ToString().Trim();
+            string newDir = c1fgBizFile.Rows[e.Row][e.Col].ToString().Trim();
             // A typed folder that does not exist is replaced by the old value, but the comparison
             // below still uses the rejected text. It therefore marks the form changed as well.
-            if (!Directory.Exists(grpPath))
+            if (!Directory.Exists(newDir))
                 {
                 this.c1fgBizFile.Rows[e.Row][e.Col] = oldBizFileDir;
                 MessageBox.Show("数据文件目录不存在，请重新选择数据文件目录", "数据文件目录错误",
                     MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 }
 
-            if (0 != string.Compare(this.oldBizFileDir, grpPath))
+            if (0 != string.Compare(this.oldBizFileDir, newDir))
                 {
                 this.isDirty = true;
                 }
@@ -2486,8 +2486,8 @@ namespace MISAREN.DCOM
 
         private void c1fgAnnounce_AfterEdit(object sender, C1.Win.C1FlexGrid.RowColEventArgs e)
             {
-            string grpPath = c1fgAnnounce.Rows[e.Row][e.Col].ToString().Trim();
-            if (!Directory.Exists(grpPath))
+            string newDir = c1fgAnnounce.Rows[e.Row][e.Col].ToString().Trim();
+            if (!Directory.Exists(newDir))
                 {
                 // Same rule as the data folder: an unknown folder is reverted to the path captured
                 // in BeforeEdit.
@@ -2496,7 +2496,7 @@ namespace MISAREN.DCOM
                     MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 }
 
-            if (0 != string.Compare(this.oldAnnoFileDir, grpPath))
+            if (0 != string.Compare(this.oldAnnoFileDir, newDir))
                 {
                 this.isDirty = true;
                 }
@@ -2511,16 +2511,16 @@ namespace MISAREN.DCOM
 
         private void txtAutoUploadFileDir_Validated(object sender, EventArgs e)
         {
-            string grpPath = this.txtAutoUploadFileDir.Text.Trim();
+            string newDir = this.txtAutoUploadFileDir.Text.Trim();
             // A missing folder reverts the text; an existing one other than the loaded folder is
             // a change.
-            if (!Directory.Exists(grpPath))
+            if (!Directory.Exists(newDir))
             {
                 this.txtAutoUploadFileDir.Text = this.oldAutoUploadFileDir;
                 MessageBox.Show("手动上传文件目录不存在，请重新选择数据文件目录", "手动上传文件目录错误",
                     MessageBoxButtons.OK, MessageBoxIcon.Warning);
             }
-            else if (0 != string.Compare(this.autoUploadFileDir, grpPath))
+            else if (0 != string.Compare(this.autoUploadFileDir, newDir))
             {
                 this.isDirty = true;
             }
@@ -2579,11 +2579,11 @@ namespace MISAREN.DCOM
                 txtBox.Focus();
                 return;
             }
-            int temp = int.Parse(txtBox.Text);
+            int newRate = int.Parse(txtBox.Text);
             // One handler serves both boxes. The sender decides which loaded rate to compare
             // against.
             int oldRate = (txtBox == this.txtRecvSpeed) ? this.recvRate : this.sendRate;
-            this.isDirty |= (oldRate != temp);
+            this.isDirty |= (oldRate != newRate);
         }
 
         private void cbUserEKey_CheckedChanged(object sender, EventArgs e)
