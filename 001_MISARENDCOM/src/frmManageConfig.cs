@@ -325,7 +325,7 @@ namespace MISAREN.DCOM
         private frmDCOM parentWin=null;
 
         //编辑中老的那个值
-        private String editTemp = "";
+        private String oldEditValue = "";
         private System.Windows.Forms.TabPage pageBizFile;
         private System.Windows.Forms.Button btDeleteGroup;
         private System.Windows.Forms.Button btNewGroup;
@@ -2064,13 +2064,13 @@ namespace MISAREN.DCOM
                 //检查分组名是不是长度合法
                 if (name.Length != 2)
                     {
-                    this.c1fgInstGroup.Rows[e.Row][e.Col] = editTemp;
+                    this.c1fgInstGroup.Rows[e.Row][e.Col] = oldEditValue;
                     MessageBox.Show("分组名必须为2个字符(字符可以是数字或英文)", "提示", 
                         MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                     }
                 else if (!HelpTool.AllLetterDigitString(name))
                     {
-                    this.c1fgInstGroup.Rows[e.Row][e.Col] = editTemp;
+                    this.c1fgInstGroup.Rows[e.Row][e.Col] = oldEditValue;
                     MessageBox.Show("组名必须是数字或者英文字母", "提示",
                         MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                     }
@@ -2086,7 +2086,7 @@ namespace MISAREN.DCOM
 
                         if (0 == string.Compare((row[0] as string), name))
                             {
-                            this.c1fgInstGroup.Rows[e.Row][e.Col] = editTemp;
+                            this.c1fgInstGroup.Rows[e.Row][e.Col] = oldEditValue;
                             MessageBox.Show(name + "分组名重复，请输入一个不同的分组名。", "分组名重复",
                                         MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                             break;
@@ -2103,7 +2103,7 @@ namespace MISAREN.DCOM
                 // A new group folder must already exist on disk. The dialog never creates it.
                 if (!Directory.Exists(grpPath))
                     {
-                    this.c1fgInstGroup.Rows[e.Row][e.Col] = editTemp;
+                    this.c1fgInstGroup.Rows[e.Row][e.Col] = oldEditValue;
                     MessageBox.Show("分组目录不存在，请重新选择分组目录", "分组目录错误",
                         MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     }
@@ -2117,7 +2117,7 @@ namespace MISAREN.DCOM
 
                         if (0 == string.Compare((row[1] as string), grpPath))
                             {
-                            this.c1fgInstGroup.Rows[e.Row][e.Col] = editTemp;
+                            this.c1fgInstGroup.Rows[e.Row][e.Col] = oldEditValue;
                             MessageBox.Show(grpPath + "分组目录重复，请重新选择一个不同的分组目录。", "分组目录重复",
                                         MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                             break;
@@ -2128,7 +2128,7 @@ namespace MISAREN.DCOM
 
             // The row is marked changed only when the committed text differs from the value saved
             // in BeforeEdit. A rejected edit is restored to that value and so does not count.
-            if (0 != string.Compare(this.editTemp, this.c1fgInstGroup.Rows[e.Row][e.Col].ToString().Trim()))
+            if (0 != string.Compare(this.oldEditValue, this.c1fgInstGroup.Rows[e.Row][e.Col].ToString().Trim()))
                 {
                 this.isDirty = true;
                 }
@@ -2231,7 +2231,7 @@ namespace MISAREN.DCOM
             // The value as it was before editing is kept here. gridLocal_AfterEdit writes it back
             // when the new value is rejected and compares against it to decide whether anything
             // changed.
-            editTemp = this.c1fgInstGroup.Rows[e.Row][e.Col] as string;
+            oldEditValue = this.c1fgInstGroup.Rows[e.Row][e.Col] as string;
             }
 
         //获取已经选择的流水号描述，便于更改流水号的时候进行校验
