@@ -1221,7 +1221,7 @@ namespace MISAREN.DCOM
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
             this.Text = "配置";
             this.Closing += new System.ComponentModel.CancelEventHandler(this.ConfigDialog_Closing);
-            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.frmManageConfigNew_FormClosing);
+            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.frmManageConfig_FormClosing);
             this.Load += new System.EventHandler(this.frmManageConfig_Load);
             this.KeyDown += new System.Windows.Forms.KeyEventHandler(this.frmManageConfig_KeyDown);
             this.panelTree.ResumeLayout(false);
@@ -2307,7 +2307,7 @@ namespace MISAREN.DCOM
                 }
             }
 
-        private void frmManageConfigNew_FormClosing(object sender, FormClosingEventArgs e)
+        private void frmManageConfig_FormClosing(object sender, FormClosingEventArgs e)
         {
             // Any pending change triggers this prompt, including closing through Cancel or the
             // window's close box. Choosing Cancel keeps the dialog open.
