@@ -2055,7 +2055,7 @@ namespace MISAREN.DCOM
        
         private void gridLocal_AfterEdit(object sender, C1.Win.C1FlexGrid.RowColEventArgs e)
             {
-              if (0 == e.Col)//分组名
+              if (LVITEM_COL_INSTGROUPNAME_IDX == e.Col)//分组名
                 {
                 // Values are trimmed before checking, so " A1 " counts as the 2-character name
                 // "A1".
@@ -2084,7 +2084,7 @@ namespace MISAREN.DCOM
                         if (row.Index == e.Row)
                             continue;
 
-                        if (0 == string.Compare((row[0] as string), name))
+                        if (0 == string.Compare((row[LVITEM_COL_INSTGROUPNAME_IDX] as string), name))
                             {
                             this.c1fgInstGroup.Rows[e.Row][e.Col] = oldEditValue;
                             MessageBox.Show(name + "分组名重复，请输入一个不同的分组名。", "分组名重复",
@@ -2094,7 +2094,7 @@ namespace MISAREN.DCOM
                         }
                     }
                 }
-            else if (1 == e.Col)//分组目录
+            else if (LVITEM_COL_INSTGROUPPATH_IDX == e.Col)//分组目录
                 {
                 //检查目录是不是存在
 
@@ -2115,7 +2115,7 @@ namespace MISAREN.DCOM
                         if (row.Index == e.Row)
                             continue;
 
-                        if (0 == string.Compare((row[1] as string), grpPath))
+                        if (0 == string.Compare((row[LVITEM_COL_INSTGROUPPATH_IDX] as string), grpPath))
                             {
                             this.c1fgInstGroup.Rows[e.Row][e.Col] = oldEditValue;
                             MessageBox.Show(grpPath + "分组目录重复，请重新选择一个不同的分组目录。", "分组目录重复",
@@ -2174,7 +2174,7 @@ namespace MISAREN.DCOM
         private void c1fgInstGroup_BeforeEdit(object sender, C1.Win.C1FlexGrid.RowColEventArgs e)
             {
             //分组接口目录选择，实时指令库，实时指令回报库，业务其他文件
-            if (e.Row != 0 && 1 == e.Col)
+            if (e.Row != 0 && LVITEM_COL_INSTGROUPPATH_IDX == e.Col)
                 {
                 this.c1fgInstGroup.Cols[e.Col].ComboList = "|...";
                 }
