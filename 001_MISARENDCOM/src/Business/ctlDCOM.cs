@@ -408,8 +408,7 @@ namespace MISAREN.DCOM.Business
       List<string> localIpAddress = new List<string>();
       foreach (string ip in ipAddress)
       {
-        string tmpIp = ip;
-        localIpAddress.Add(tmpIp);
+        localIpAddress.Add(ip);
       }
       config.Set_ServerIPAddressConfigValue(localIpAddress);
 
@@ -418,8 +417,7 @@ namespace MISAREN.DCOM.Business
       bool isExist = false;
       foreach (string ip in ipAddress)
       {
-        string tmpIp = ip;
-        if (currentIp == tmpIp)
+        if (currentIp == ip)
         {
           isExist = true;
           break;
@@ -516,10 +514,7 @@ namespace MISAREN.DCOM.Business
     /// <returns>操作结果类型</returns>
     private RSERV_ERR_TYPE dispatchGetBizFileListMsg(DateTime _date,out Dictionary<string, ISCPFileInfo> _fileInfo)
     {
-      // The initial value is replaced by the result of GetBizFileList.
-      RSERV_ERR_TYPE result = (RSERV_ERR_TYPE)MSGPROC_ERR_TYPE.MSGPROC_INTERNAL_ERROR;
-      result = FileTaskManager.GetInstance().GetBizFileList(_date, out _fileInfo);
-      return result;
+      return FileTaskManager.GetInstance().GetBizFileList(_date, out _fileInfo);
     }
     /// <summary>
     /// 是否更新终端的MD类型的文件
@@ -655,10 +650,9 @@ namespace MISAREN.DCOM.Business
       Dictionary<string, DateTime> xmlUpdateTime = GlobalBuffer.GetInstance().XmlUpdateTime;
       foreach (KeyValuePair<string, DateTime> pair in xmlUpdateTime)
       {
-        KeyValuePair<string, DateTime> temp = pair;
         queryInfo = new EtySyncDCOMMainPC_QueryInfo();
-        queryInfo.LastTime = temp.Value;
-        queryInfo.BizName = temp.Key;
+        queryInfo.LastTime = pair.Value;
+        queryInfo.BizName = pair.Key;
         queryInfo.QueryType = SYNC_DCOMMainPC_TYPE.TYPE_DCOM_BIZINFO;
         _queryList.Add(queryInfo);
       }
@@ -666,10 +660,9 @@ namespace MISAREN.DCOM.Business
       Dictionary<string, DateTime> dcomCfgUpdateTime=GlobalBuffer.GetInstance().DcomCfgUpdateTime;
       foreach (KeyValuePair<string, DateTime> pair in dcomCfgUpdateTime)
       {
-        KeyValuePair<string, DateTime> temp = pair;
         queryInfo = new EtySyncDCOMMainPC_QueryInfo();
-        queryInfo.LastTime = temp.Value;
-        queryInfo.BizName = temp.Key;
+        queryInfo.LastTime = pair.Value;
+        queryInfo.BizName = pair.Key;
         queryInfo.QueryType = SYNC_DCOMMainPC_TYPE.TYPE_DCOM_CONFIG;
         _queryList.Add(queryInfo);
       }
@@ -752,8 +745,7 @@ namespace MISAREN.DCOM.Business
     private RSERV_ERR_TYPE dispatchDownloadManualDnldTypeFileMsg(int _fileID)
     {
       // Manual download of a single data-type file identified by _fileID.
-      RSERV_ERR_TYPE _result = FileTaskManager.GetInstance().DownloadManualDnldTypeFile(_fileID);
-      return _result;
+      return FileTaskManager.GetInstance().DownloadManualDnldTypeFile(_fileID);
     }
 
     private RSERV_ERR_TYPE dispatchDownloadConfigFileMsg()
@@ -773,8 +765,7 @@ namespace MISAREN.DCOM.Business
     /// <returns>操作结果类型</returns>
     private RSERV_ERR_TYPE dispatchSnapshotFileStatusInfoMsg(out Dictionary<int, ISCPFileInfo> _fileStatusInfos)
     {
-      RSERV_ERR_TYPE _result = FileTaskManager.GetInstance().SnapshotFileStatusInfo(out _fileStatusInfos);
-      return _result;
+      return FileTaskManager.GetInstance().SnapshotFileStatusInfo(out _fileStatusInfos);
     }
 
     private void onServiceTimeUpdate()
@@ -784,9 +775,7 @@ namespace MISAREN.DCOM.Business
 
     private int dispatchGetFileTransPercentMsg(int _fileID)
     {
-      int _result = 0;
-      _result = FileTaskManager.GetInstance().GetFileTransPercent(_fileID);
-      return _result;
+      return FileTaskManager.GetInstance().GetFileTransPercent(_fileID);
     }
 
     private RSERV_ERR_TYPE dispatchDownloadOutdatedFileMsg(DateTime dt, String FileFullName, int FileID)
@@ -885,9 +874,6 @@ namespace MISAREN.DCOM.Business
 
     private void createWorkerThread()
     {
-      // The TypeInfo object is created on every call but not used afterwards.
-      TypeInfo typeInfo = new TypeInfo();
-
       // The type configuration check runs once per process because the flag is static.
       if (!hasCreateWorker)
       {
