@@ -227,9 +227,9 @@ namespace MISAREN.DCOM.Business
           // so the recent history survives the rollover.
           _tarFileStream = new FileStream(_fileName, FileMode.Truncate, FileAccess.Write);
           _tarStreamWriter = new StreamWriter(_tarFileStream);
-          foreach (string tmp in _localBuf)
+          foreach (string line in _localBuf)
           {
-            _tarStreamWriter.WriteLine(tmp);
+            _tarStreamWriter.WriteLine(line);
           }
           
           _tarStreamWriter.WriteLine(_msg);//将当前缓冲的一条记录写到该日志
