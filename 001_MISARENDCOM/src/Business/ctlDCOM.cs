@@ -872,18 +872,18 @@ namespace MISAREN.DCOM.Business
       IscpLogin.GetInstance().OnLinkBroken();
     }
 
-    private void createWorkerThread()
+    private void checkFileTypeConfig()
     {
       // The type configuration check runs once per process because the flag is static.
-      if (!hasCreateWorker)
+      if (!hasCheckedFileTypeConfig)
       {
         ManagConfig.GetInstance().CheckFileTypeConfigInfo(ConfigInfoXML.GetInstance());
       }
 
-      hasCreateWorker = true;
+      hasCheckedFileTypeConfig = true;
     }
 
-    private static bool hasCreateWorker = false;
+    private static bool hasCheckedFileTypeConfig = false;
 
     /// <summary>
     /// 退出系统
@@ -1040,8 +1040,7 @@ namespace MISAREN.DCOM.Business
         StartupRemotingServers();
 
         ftm.TypeInfo = config.Get_TypeInfoConfigValue();
-        //创建工作子线程
-        createWorkerThread();
+        checkFileTypeConfig();
 
         //如果本站不是D-COM主站，则创建主备站数据同步线程
         if (!GlobalBuffer.GetInstance().IsDCOMMainPC)
