@@ -17,7 +17,7 @@ namespace MISAREN.DCOM
     public bool ForceQuitSystem { get; set; }
 
     private const int MAXMESSAGECOUNT = 1000;
-    // 通讯状态图标: the art is missing, a colored placeholder stands in.
+    // 通讯状态图标: a panel, green when linked and red when not, beside the state's text.
     private Panel pnlLinkState = new Panel();
     private Label lblLinkState = new Label();
     private TextBox txtPassword = new TextBox();
