@@ -119,15 +119,15 @@ namespace MISAREN.DCOM
       ctlDCOM.GetInstance().CtlInterface.LogOffFromISCP(false);
     }
 
-    /// <summary>Runs _d on the UI thread (queued when called from another thread).</summary>
-    private void onUI(Delegate _d, params object[] _args)
+    /// <summary>Runs _method on the UI thread (queued when called from another thread).</summary>
+    private void onUI(Delegate _method, params object[] _args)
     {
       if (IsDisposed)
         return;
       if (InvokeRequired)
-        BeginInvoke(_d, _args);
+        BeginInvoke(_method, _args);
       else
-        _d.DynamicInvoke(_args);
+        _method.DynamicInvoke(_args);
     }
 
     #region UIInterface
