@@ -66,7 +66,7 @@ namespace MISAREN.DCOM.Business
     /// </summary>
     private const int REALMESSAGEFILESIZE = 1000*1000;//文件的最大字节数
     private StreamWriter sendInstStreamWriter = null;
-    private StreamWriter sendFileDataStreamWrite = null;
+    private StreamWriter sendFileDataStreamWriter = null;
     private StreamWriter recvStreamWriter = null;
     private StreamWriter threadStateStreamWriter = null;
     /// <summary>
@@ -273,7 +273,7 @@ namespace MISAREN.DCOM.Business
 
     private void SendFileDataThread_LogMessageEvent(LogLevel _level, string _msg)
     {
-      serializeRealMessage(sendFileDataLogFileName, ref sendFileDataFileStream, ref sendFileDataStreamWrite,
+      serializeRealMessage(sendFileDataLogFileName, ref sendFileDataFileStream, ref sendFileDataStreamWriter,
         ref sendFileDataBuffer, DateTime.Now.ToString() + "\t" + _msg);
     }
 
