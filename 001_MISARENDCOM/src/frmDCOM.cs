@@ -17,7 +17,7 @@ namespace MISAREN.DCOM
     public bool ForceQuitSystem { get; set; }
 
     private const int MAXMESSAGECOUNT = 1000;
-    // 通讯状态图标: the art is missing, a colored placeholder stands in.
+    // 通讯状态图标: a panel, green when linked and red when not, beside the state's text.
     private Panel pnlLinkState = new Panel();
     private Label lblLinkState = new Label();
     private TextBox txtPassword = new TextBox();
@@ -119,15 +119,15 @@ namespace MISAREN.DCOM
       ctlDCOM.GetInstance().CtlInterface.LogOffFromISCP(false);
     }
 
-    /// <summary>Runs _d on the UI thread (queued when called from another thread).</summary>
-    private void onUI(Delegate _d, params object[] _args)
+    /// <summary>Runs _method on the UI thread (queued when called from another thread).</summary>
+    private void onUI(Delegate _method, params object[] _args)
     {
       if (IsDisposed)
         return;
       if (InvokeRequired)
-        BeginInvoke(_d, _args);
+        BeginInvoke(_method, _args);
       else
-        _d.DynamicInvoke(_args);
+        _method.DynamicInvoke(_args);
     }
 
     #region UIInterface
