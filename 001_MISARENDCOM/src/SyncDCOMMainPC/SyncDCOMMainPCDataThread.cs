@@ -352,19 +352,19 @@ namespace MISAREN.DCOM.SyncDCOMMainPC
                                 logger.PublishMsg(LogLevel.Info, true, "SyncDCOMMainPCLog:开始同步D-COM网关主用机器(IP地址:" + ConfigInfoXML.GetInstance().DCOMMainPCAddress + ")DCOM配置数据(" + tmpinfo.BizName + ")数据！");
 
 
-                                Object voucherDcData = null;
-                                SYNC_DCOMMainPC_RETURNTYPE voucherGetDcDataRet = r_service.SyncDCOMMainPC_GetData(SYNC_DCOMMainPC_TYPE.DCOMCfgData, tmpinfo.BizName, out voucherDcData);
-                                if (SYNC_DCOMMainPC_RETURNTYPE.RetOK != voucherGetDcDataRet)
+                                Object dcomCfgDcData = null;
+                                SYNC_DCOMMainPC_RETURNTYPE dcomCfgGetDcDataRet = r_service.SyncDCOMMainPC_GetData(SYNC_DCOMMainPC_TYPE.DCOMCfgData, tmpinfo.BizName, out dcomCfgDcData);
+                                if (SYNC_DCOMMainPC_RETURNTYPE.RetOK != dcomCfgGetDcDataRet)
                                 {
                                     logger.PublishMsg(LogLevel.Error, true, "SyncDCOMMainPCLog:同步D-COM网关主用机器(IP地址:" + ConfigInfoXML.GetInstance().DCOMMainPCAddress + ")DCOM配置数据(" + tmpinfo.BizName + ")失败！");
                                     return;
                                 }
-                                if (null == voucherDcData)
+                                if (null == dcomCfgDcData)
                                 {
                                     return;
                                 }
 
-                                EtySyncDCOMMainPC_DCOMCfgData dcomCfgData = voucherDcData as EtySyncDCOMMainPC_DCOMCfgData;
+                                EtySyncDCOMMainPC_DCOMCfgData dcomCfgData = dcomCfgDcData as EtySyncDCOMMainPC_DCOMCfgData;
                                 if (tmpinfo.BizName == "DcomCfg_LSNum_Type")
                                 {
                                     ConfigInfoXML.GetInstance().ZJSXLSNum = Int32.Parse(dcomCfgData.ZJSXLSNum);
