@@ -288,16 +288,16 @@ namespace MISAREN.DCOM.SyncDCOMMainPC
                     //业务(XML指令)上行指令缓存
                     if (SYNC_DCOMMainPC_TYPE.BizVoucherCache == tmpinfo.QueryType)
                     {
-                        bool neverUpdate = false;
+                        bool hasUpdate = false;
                         if (!xmlUpdateTime.ContainsKey(tmpinfo.BizName))
-                            neverUpdate = true;
+                            hasUpdate = true;
                         else
                         {
                             if (0 != DateTime.Compare(xmlUpdateTime[tmpinfo.BizName], tmpinfo.LastTime))
-                                neverUpdate = true;
+                                hasUpdate = true;
                         }
                             
-                        if (neverUpdate == true)
+                        if (hasUpdate == true)
                         {
                             logger.PublishMsg(LogLevel.Info, true, "SyncDCOMMainPCLog:发现D-COM网关主用机器(IP地址:" + ConfigInfoXML.GetInstance().DCOMMainPCAddress + ")" + tmpinfo.BizName +  "业务(XML指令)上行指令缓存数据有更新！");
                             try
@@ -335,16 +335,16 @@ namespace MISAREN.DCOM.SyncDCOMMainPC
                     //DCOM配置数据(LSNum)
                     if (SYNC_DCOMMainPC_TYPE.DCOMCfgData == tmpinfo.QueryType)
                     {
-                        bool neverUpdate = false;
+                        bool hasUpdate = false;
                         if (!dcomCfgUpdateTime.ContainsKey(tmpinfo.BizName))
-                            neverUpdate = true;
+                            hasUpdate = true;
                         else
                         {
                             if (0 != DateTime.Compare(dcomCfgUpdateTime[tmpinfo.BizName], tmpinfo.LastTime))
-                                neverUpdate = true;
+                                hasUpdate = true;
                         }
 
-                        if (neverUpdate == true)
+                        if (hasUpdate == true)
                         {
                             logger.PublishMsg(LogLevel.Info, true, "SyncDCOMMainPCLog:发现D-COM网关主用机器(IP地址:" + ConfigInfoXML.GetInstance().DCOMMainPCAddress + ")DCOM配置数据(" + tmpinfo.BizName + ")有更新！");
                             try
