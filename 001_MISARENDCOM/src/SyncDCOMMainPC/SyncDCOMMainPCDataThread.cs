@@ -97,7 +97,7 @@ namespace MISAREN.DCOM.SyncDCOMMainPC
 
                 //获取D-COM网关主用机器时间
                 DateTime DCOMMainPCSystemTime = DateTime.MinValue;
-                RSERV_ERR_TYPE testser_return = r_service.TestService(out DCOMMainPCSystemTime);
+                r_service.TestService(out DCOMMainPCSystemTime);
                 DateTime DCOMBackPCSystemTime = DateTime.Now;
 
                 //检查D-COM网关主用机器时间与D-COM网关备用机器时间是否一致
