@@ -97,7 +97,7 @@ namespace MISAREN.DCOM.SyncDCOMMainPC
 
                 //获取D-COM网关主用机器时间
                 DateTime DCOMMainPCSystemTime = DateTime.MinValue;
-                RSERV_ERR_TYPE testser_return = r_service.TestService(out DCOMMainPCSystemTime);
+                r_service.TestService(out DCOMMainPCSystemTime);
                 DateTime DCOMBackPCSystemTime = DateTime.Now;
 
                 //检查D-COM网关主用机器时间与D-COM网关备用机器时间是否一致
@@ -288,16 +288,16 @@ namespace MISAREN.DCOM.SyncDCOMMainPC
                     //业务(XML指令)上行指令缓存
                     if (SYNC_DCOMMainPC_TYPE.BizVoucherCache == tmpinfo.QueryType)
                     {
-                        bool neverUpdate = false;
+                        bool hasUpdate = false;
                         if (!xmlUpdateTime.ContainsKey(tmpinfo.BizName))
-                            neverUpdate = true;
+                            hasUpdate = true;
                         else
                         {
                             if (0 != DateTime.Compare(xmlUpdateTime[tmpinfo.BizName], tmpinfo.LastTime))
-                                neverUpdate = true;
+                                hasUpdate = true;
                         }
                             
-                        if (neverUpdate == true)
+                        if (hasUpdate == true)
                         {
                             logger.PublishMsg(LogLevel.Info, true, "SyncDCOMMainPCLog:发现D-COM网关主用机器(IP地址:" + ConfigInfoXML.GetInstance().DCOMMainPCAddress + ")" + tmpinfo.BizName +  "业务(XML指令)上行指令缓存数据有更新！");
                             try
@@ -335,16 +335,16 @@ namespace MISAREN.DCOM.SyncDCOMMainPC
                     //DCOM配置数据(LSNum)
                     if (SYNC_DCOMMainPC_TYPE.DCOMCfgData == tmpinfo.QueryType)
                     {
-                        bool neverUpdate = false;
+                        bool hasUpdate = false;
                         if (!dcomCfgUpdateTime.ContainsKey(tmpinfo.BizName))
-                            neverUpdate = true;
+                            hasUpdate = true;
                         else
                         {
                             if (0 != DateTime.Compare(dcomCfgUpdateTime[tmpinfo.BizName], tmpinfo.LastTime))
-                                neverUpdate = true;
+                                hasUpdate = true;
                         }
 
-                        if (neverUpdate == true)
+                        if (hasUpdate == true)
                         {
                             logger.PublishMsg(LogLevel.Info, true, "SyncDCOMMainPCLog:发现D-COM网关主用机器(IP地址:" + ConfigInfoXML.GetInstance().DCOMMainPCAddress + ")DCOM配置数据(" + tmpinfo.BizName + ")有更新！");
                             try
@@ -352,19 +352,19 @@ namespace MISAREN.DCOM.SyncDCOMMainPC
                                 logger.PublishMsg(LogLevel.Info, true, "SyncDCOMMainPCLog:开始同步D-COM网关主用机器(IP地址:" + ConfigInfoXML.GetInstance().DCOMMainPCAddress + ")DCOM配置数据(" + tmpinfo.BizName + ")数据！");
 
 
-                                Object voucherDcData = null;
-                                SYNC_DCOMMainPC_RETURNTYPE voucherGetDcDataRet = r_service.SyncDCOMMainPC_GetData(SYNC_DCOMMainPC_TYPE.DCOMCfgData, tmpinfo.BizName, out voucherDcData);
-                                if (SYNC_DCOMMainPC_RETURNTYPE.RetOK != voucherGetDcDataRet)
+                                Object dcomCfgDcData = null;
+                                SYNC_DCOMMainPC_RETURNTYPE dcomCfgGetDcDataRet = r_service.SyncDCOMMainPC_GetData(SYNC_DCOMMainPC_TYPE.DCOMCfgData, tmpinfo.BizName, out dcomCfgDcData);
+                                if (SYNC_DCOMMainPC_RETURNTYPE.RetOK != dcomCfgGetDcDataRet)
                                 {
                                     logger.PublishMsg(LogLevel.Error, true, "SyncDCOMMainPCLog:同步D-COM网关主用机器(IP地址:" + ConfigInfoXML.GetInstance().DCOMMainPCAddress + ")DCOM配置数据(" + tmpinfo.BizName + ")失败！");
                                     return;
                                 }
-                                if (null == voucherDcData)
+                                if (null == dcomCfgDcData)
                                 {
                                     return;
                                 }
 
-                                EtySyncDCOMMainPC_DCOMCfgData dcomCfgData = voucherDcData as EtySyncDCOMMainPC_DCOMCfgData;
+                                EtySyncDCOMMainPC_DCOMCfgData dcomCfgData = dcomCfgDcData as EtySyncDCOMMainPC_DCOMCfgData;
                                 if (tmpinfo.BizName == "DcomCfg_LSNum_Type")
                                 {
                                     ConfigInfoXML.GetInstance().ZJSXLSNum = Int32.Parse(dcomCfgData.ZJSXLSNum);
