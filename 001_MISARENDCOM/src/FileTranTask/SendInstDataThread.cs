@@ -4,7 +4,7 @@ using MISAREN.Log;
 
 namespace MISAREN.DCOM.FileTranTask
 {
-  /// <summary>发送指令线程: the instruction pipeline is not in these files, so the thread is never created and stopping it has nothing to wait for.</summary>
+  /// <summary>发送指令线程: the thread is never created, so its state reads 线程未生成 and stopping it has nothing to wait for.</summary>
   public static class SendInstDataThread
   {
     public static event RealPublicMessageDgt RealPublicMessageEvent;
