@@ -70,7 +70,7 @@ namespace MISAREN.DCOM.FileTranTask
           task.CFTInfo.FilePath = GetFilePath(_date, task.CFTInfo.FileName, task.CFTInfo.FileType);
           task.CFTInfo.Receiver = config.UserName;
           FileInfo fi = new FileInfo(task.CFTInfo.FilePath);
-          // here already: the same size, and the server's time to the microsecond (the finest Mono sets)
+          // here already: the same size, and the server's time within a millisecond (Mono sets it to the microsecond)
           if (fi.Exists && fi.Length == task.CFTInfo.FileSize && Math.Abs((fi.LastWriteTime - task.CFTInfo.FileTime).TotalMilliseconds) < 1)
           {
             task.TransSize = fi.Length;
