@@ -133,10 +133,10 @@ namespace misaren.WanM.DotNetWanM
         public unsafe override string ToString()
         {
             // Same value as GetId, so two wrappers over equal connections print the same text.
-            UInt32 tmp = GetConnectionId(m_conn);
+            UInt32 id = GetConnectionId(m_conn);
             GC.KeepAlive(this);
 
-            return tmp.ToString();
+            return id.ToString();
         }
 
         public unsafe override bool Equals(object o)

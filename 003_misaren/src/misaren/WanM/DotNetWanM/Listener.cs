@@ -57,10 +57,10 @@ namespace misaren.WanM.DotNetWanM
 
         public unsafe override string ToString()
         {
-            UInt32 tmp = GetListenerId(m_listener);
+            UInt32 id = GetListenerId(m_listener);
             GC.KeepAlive(this);
 
-            return tmp.ToString();
+            return id.ToString();
         }
 
         public unsafe override bool Equals(object o)
