@@ -145,10 +145,9 @@ namespace misaren.WanM.DotNetWanM
             // over the same native object.
             if(o == null || this.GetType() != o.GetType()) return false;
 
-            misaren.WanM.Connection* tmp = (o as Connection).m_conn;
             // Equality is decided by the native side, not by pointer identity, so two wrappers may
             // compare equal over distinct pointers.
-            bool rtn = ConnIsEqual(m_conn, tmp);
+            bool rtn = ConnIsEqual(m_conn, (o as Connection).m_conn);
 
             GC.KeepAlive(this);
             GC.KeepAlive(o);
@@ -174,8 +173,7 @@ namespace misaren.WanM.DotNetWanM
             // A null on either side is equal only to another null.
             if((object)a == null || (object)b == null) return (object)a == (object)b;
 
-            misaren.WanM.Connection* tmp = b.m_conn;
-            bool rtn = ConnIsEqual(a.m_conn, tmp);
+            bool rtn = ConnIsEqual(a.m_conn, b.m_conn);
 
             GC.KeepAlive(a);
             GC.KeepAlive(b);

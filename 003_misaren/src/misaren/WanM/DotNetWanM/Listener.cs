@@ -68,8 +68,7 @@ namespace misaren.WanM.DotNetWanM
             // Exact type match only, so a derived listener never equals a base one.
             if (o == null || this.GetType() != o.GetType()) return false;
 
-            misaren.WanM.Listener* tmp = (o as Listener).m_listener;
-            bool rtn = ListenerIsEqual(m_listener, tmp);
+            bool rtn = ListenerIsEqual(m_listener, (o as Listener).m_listener);
 
             GC.KeepAlive(this);
             GC.KeepAlive(o);
@@ -82,8 +81,7 @@ namespace misaren.WanM.DotNetWanM
             // A null on either side is equal only to another null.
             if ((object)a == null || (object)b == null) return (object)a == (object)b;
 
-            misaren.WanM.Listener* tmp = b.m_listener;
-            bool rtn = ListenerIsEqual(a.m_listener, tmp);
+            bool rtn = ListenerIsEqual(a.m_listener, b.m_listener);
 
             GC.KeepAlive(a);
             GC.KeepAlive(b);
