@@ -379,8 +379,7 @@ namespace misaren.WanM.DotNetWanM
                 {
                     // The returned SslConfig is a live view into this object's memory; writes
                     // through it change this config, and it is invalid after dispose.
-                    SslConfig sslCfg = new SslConfig(&(m_connCfg->mSslCfg));
-                    return sslCfg;
+                    return new SslConfig(&(m_connCfg->mSslCfg));
                 }
                 finally
                 {

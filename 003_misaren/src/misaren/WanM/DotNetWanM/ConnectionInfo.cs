@@ -77,10 +77,7 @@ namespace misaren.WanM.DotNetWanM
                 {
                     // The certificate wrapper points into this object's memory and is invalid
                     // after dispose.
-                    misaren.ssl.DotNetSsl.X509Certificate cert =
-                        new misaren.ssl.DotNetSsl.X509Certificate(
-                                &(m_connInfo->mPeerCertification));
-                    return cert;
+                    return new misaren.ssl.DotNetSsl.X509Certificate(&(m_connInfo->mPeerCertification));
                 }
                 finally
                 {

@@ -115,9 +115,7 @@ namespace misaren.WanM.DotNetWanM
                 {
                     // The returned SslConfig writes straight into this listener config and is
                     // invalid after dispose.
-                    SslConfig sslCfg =
-                        new SslConfig(&(m_listenerCfg->mSslCfg));
-                    return sslCfg;
+                    return new SslConfig(&(m_listenerCfg->mSslCfg));
                 }
                 finally
                 {

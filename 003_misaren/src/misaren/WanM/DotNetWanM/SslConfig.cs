@@ -177,9 +177,7 @@ namespace misaren.WanM.DotNetWanM
             {
                 try
                 {
-                    misaren.ssl.DotNetSsl.X509Certificate cert = 
-                        new misaren.ssl.DotNetSsl.X509Certificate(&(m_sslCfg->mX509cert));
-                    return cert;
+                    return new misaren.ssl.DotNetSsl.X509Certificate(&(m_sslCfg->mX509cert));
                 }
                 finally
                 {
@@ -207,9 +205,7 @@ namespace misaren.WanM.DotNetWanM
             {
                 try
                 {
-                    misaren.ssl.DotNetSsl.EVP_PKEY priKey =
-                        new misaren.ssl.DotNetSsl.EVP_PKEY(&(m_sslCfg->mPrivateKey));
-                    return priKey;
+                    return new misaren.ssl.DotNetSsl.EVP_PKEY(&(m_sslCfg->mPrivateKey));
                 }
                 finally
                 {
