@@ -51,7 +51,7 @@ namespace MISAREN.DCOM
         private System.Windows.Forms.Button btnOk;
         private System.Windows.Forms.Button btnCancel;
 
-        private System.Windows.Forms.TabPage c1fgOther;
+        private System.Windows.Forms.TabPage pageOther;
         private System.Windows.Forms.GroupBox groupBox1;
         private System.Windows.Forms.NumericUpDown nudStoreDate;
         private System.Windows.Forms.CheckBox cbStoreTime;
@@ -442,7 +442,7 @@ namespace MISAREN.DCOM
             this.rbDCOMBackupPC = new System.Windows.Forms.RadioButton();
             this.lbDCOMMainPC = new System.Windows.Forms.Label();
             this.ipaddDCOMMainPC = new MISAREN.UI.IPAddressControl.IPAddressControl();
-            this.c1fgOther = new System.Windows.Forms.TabPage();
+            this.pageOther = new System.Windows.Forms.TabPage();
             this.cbIsLogXMLData = new System.Windows.Forms.CheckBox();
             this.cbUserEKey = new System.Windows.Forms.CheckBox();
             this.cbAutoBackup = new System.Windows.Forms.CheckBox();
@@ -481,7 +481,7 @@ namespace MISAREN.DCOM
             this.groupBox3.SuspendLayout();
             this.pageXMLUI.SuspendLayout();
             this.pageMainPC.SuspendLayout();
-            this.c1fgOther.SuspendLayout();
+            this.pageOther.SuspendLayout();
             this.groupBox1.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.nudStoreDate)).BeginInit();
             this.panelBottom.SuspendLayout();
@@ -559,7 +559,7 @@ namespace MISAREN.DCOM
             this.tabConfig.Controls.Add(this.pageConfigNet);
             this.tabConfig.Controls.Add(this.pageXMLUI);
             this.tabConfig.Controls.Add(this.pageMainPC);
-            this.tabConfig.Controls.Add(this.c1fgOther);
+            this.tabConfig.Controls.Add(this.pageOther);
             this.tabConfig.Location = new System.Drawing.Point(0, 0);
             this.tabConfig.Multiline = true;
             this.tabConfig.Name = "tabConfig";
@@ -905,24 +905,24 @@ namespace MISAREN.DCOM
             this.ipaddDCOMMainPC.Text = "...";
             this.ipaddDCOMMainPC.TextChanged += new System.EventHandler(this.ipaddDCOMMainPC_TextChanged);
             // 
-            // c1fgOther
+            // pageOther
             // 
-            this.c1fgOther.Controls.Add(this.cbIsLogXMLData);
-            this.c1fgOther.Controls.Add(this.cbUserEKey);
-            this.c1fgOther.Controls.Add(this.cbAutoBackup);
-            this.c1fgOther.Controls.Add(this.groupBox1);
-            this.c1fgOther.Controls.Add(this.btAutoUploadFileDir);
-            this.c1fgOther.Controls.Add(this.txtAutoUploadFileDir);
-            this.c1fgOther.Controls.Add(this.label1);
-            this.c1fgOther.Controls.Add(this.cbAutoDnldManualMDTypeFile);
-            this.c1fgOther.Location = new System.Drawing.Point(4, 22);
-            this.c1fgOther.Name = "c1fgOther";
-            this.c1fgOther.Padding = new System.Windows.Forms.Padding(3);
-            this.c1fgOther.Size = new System.Drawing.Size(617, 236);
-            this.c1fgOther.TabIndex = 6;
-            this.c1fgOther.Text = "其他配置";
-            this.c1fgOther.UseVisualStyleBackColor = true;
-            this.c1fgOther.Click += new System.EventHandler(this.c1fgOther_Click);
+            this.pageOther.Controls.Add(this.cbIsLogXMLData);
+            this.pageOther.Controls.Add(this.cbUserEKey);
+            this.pageOther.Controls.Add(this.cbAutoBackup);
+            this.pageOther.Controls.Add(this.groupBox1);
+            this.pageOther.Controls.Add(this.btAutoUploadFileDir);
+            this.pageOther.Controls.Add(this.txtAutoUploadFileDir);
+            this.pageOther.Controls.Add(this.label1);
+            this.pageOther.Controls.Add(this.cbAutoDnldManualMDTypeFile);
+            this.pageOther.Location = new System.Drawing.Point(4, 22);
+            this.pageOther.Name = "pageOther";
+            this.pageOther.Padding = new System.Windows.Forms.Padding(3);
+            this.pageOther.Size = new System.Drawing.Size(617, 236);
+            this.pageOther.TabIndex = 6;
+            this.pageOther.Text = "其他配置";
+            this.pageOther.UseVisualStyleBackColor = true;
+            this.pageOther.Click += new System.EventHandler(this.pageOther_Click);
             // 
             // cbIsLogXMLData
             // 
@@ -1239,8 +1239,8 @@ namespace MISAREN.DCOM
             this.pageXMLUI.ResumeLayout(false);
             this.pageMainPC.ResumeLayout(false);
             this.pageMainPC.PerformLayout();
-            this.c1fgOther.ResumeLayout(false);
-            this.c1fgOther.PerformLayout();
+            this.pageOther.ResumeLayout(false);
+            this.pageOther.PerformLayout();
             this.groupBox1.ResumeLayout(false);
             this.groupBox1.PerformLayout();
             ((System.ComponentModel.ISupportInitialize)(this.nudStoreDate)).EndInit();
@@ -1307,7 +1307,7 @@ namespace MISAREN.DCOM
                     this.gbDateTime_Format.Visible = false;
                     break;
                 case "其他配置":
-                    this.tabConfig.SelectedTab = this.c1fgOther;
+                    this.tabConfig.SelectedTab = this.pageOther;
                     this.richInfo.Text = "其他配置";
                     this.gbDateTime_Format.Visible = false;
                     CGlobalDefine.strChmIndex = "其他配置";
@@ -1542,7 +1542,7 @@ namespace MISAREN.DCOM
             {
                 this.tvwConfig.SelectedNode = this.tvwConfig.Nodes[0].Nodes[5];
             }
-            if (this.tabConfig.SelectedTab == this.c1fgOther)
+            if (this.tabConfig.SelectedTab == this.pageOther)
                 {
                 this.tvwConfig.SelectedNode = this.tvwConfig.Nodes[0].Nodes[6];
                 }
@@ -2379,7 +2379,7 @@ namespace MISAREN.DCOM
             this.isDirty |= (this.cbAutoDnldManualMDTypeFile.Checked != this.autoDnldMDTypeFile);
         }
 
-        private void c1fgOther_Click(object sender, EventArgs e)
+        private void pageOther_Click(object sender, EventArgs e)
         {
 
         }

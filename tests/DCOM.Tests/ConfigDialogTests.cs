@@ -138,7 +138,7 @@ namespace DCOM.Tests
             tabs.SelectedTab = C<TabPage>("pageXMLUI");
             Assert.Equal("XML流接口配置", tree.SelectedNode.Text);
             tree.SelectedNode = tree.Nodes[0].Nodes[6];
-            Assert.Same(C<TabPage>("c1fgOther"), tabs.SelectedTab);
+            Assert.Same(C<TabPage>("pageOther"), tabs.SelectedTab);
             Assert.Equal("其他配置", CGlobalDefine.strChmIndex);
             tree.SelectedNode = tree.Nodes[0].Nodes[1];
             Assert.True(C<RadioButton>("rbDateTimeYYYYMMDD2").Checked);
@@ -388,7 +388,7 @@ namespace DCOM.Tests
             Assert.Equal(Sub("anno"), anno[1, 0]);
 
             TextBox upload = C<TextBox>("txtAutoUploadFileDir");
-            C<TabControl>("tabConfig").SelectedTab = C<TabPage>("c1fgOther");
+            C<TabControl>("tabConfig").SelectedTab = C<TabPage>("pageOther");
             upload.Focus();
             upload.Text = Sub("up2");
             Validated(upload);
